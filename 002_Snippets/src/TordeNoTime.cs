@@ -27,7 +27,7 @@ namespace Snippets
 		{
 			secondsThisFrame = (float)elapsedTime.TotalSeconds;
 			totalMilis = (int)totalTime.TotalMilliseconds;
-			milisThisFrame = elapsedTime.Milliseconds;
+			milisThisFrame = (int)elapsedTime.TotalMilliseconds;
 		}
 
 		/// <summary>

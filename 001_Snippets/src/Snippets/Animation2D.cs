@@ -44,7 +44,7 @@ namespace Snippets
 
 			for (;;)
 			{
-				ks = kmlr.readHeader(ref tag, ref extraints);
+				ks = kmlr.readHeader(out tag, out extraints);
 				if (ks == KMLReaderStatus.EndOfFile)
 					return false;
 				if (ks != KMLReaderStatus.OK)
@@ -125,7 +125,7 @@ namespace Snippets
 			}
 			for (;;)
 			{
-				ks = kmlr.readHeader(ref tag, ref extraints);
+				ks = kmlr.readHeader(out tag, out extraints);
 				if (ks == KMLReaderStatus.EndOfFile)
 					return false;
 				if (ks == KMLReaderStatus.Error)

@@ -292,18 +292,15 @@ namespace Snippets
 				return 0;
 			}
 
-			Vector2 locScale;
-			if ((printFlags & PrintFlags.Scale) != 0)
-			{
-				locScale = this.scale;
-			}
-			else
-			{
-				locScale = new Vector2(1, 1);
-			}
+			// The scale set last applies to every print.
+			Vector2 locScale = this.scale;
 
 			// yCut moves every line up by a fixed number of pixels.
 			y -= this.yCut;
+			if ((printFlags & PrintFlags.Middle) != 0)
+			{
+				y -= (int)(this.fontHeight * locScale.Y) / 2;
+			}
 
 
 			if ((printFlags & PrintFlags.Centered) != 0)
@@ -383,7 +380,7 @@ namespace Snippets
 				}
 				else
 				{
-					offset += (ch.rect.Width + this.interletterSpace) * locScale.X;
+					offset += (ch.rect.Width + this.interletterSpace + letterSpacing(printFlags)) * locScale.X;
 				}
 				offset -= ch.rightDelta;
 			}
@@ -398,11 +395,15 @@ namespace Snippets
 
 		public int getTextWidth(string text, PrintFlags flags)
 		{
-			if ((flags & PrintFlags.Scale) == PrintFlags.Scale)
-			{
-				return getTextWidth(text, flags, this.scale);
-			}
-			return getTextWidth(text, flags, Vector2.One);
+			return getTextWidth(text, flags | PrintFlags.Scale, this.scale);
+		}
+
+		/// <summary>
+		/// LetterSpacing widens the gap between letters by a tenth of the font height.
+		/// </summary>
+		int letterSpacing(PrintFlags flags)
+		{
+			return (flags & PrintFlags.LetterSpacing) != 0 ? this.fontHeight / 10 : 0;
 		}
 
 		public int getTextWidth(string text, PrintFlags flags, Vector2 scale)
@@ -444,11 +445,11 @@ namespace Snippets
 				}
 				else
 				{
-					widthSum += ch.rect.Width + this.interletterSpace;
+					widthSum += ch.rect.Width + this.interletterSpace + letterSpacing(flags);
 				}
 			}
 			// Removes the trailing spacing, so an empty string gives -interletterSpace, not 0.
-			widthSum -= this.interletterSpace;
+			widthSum -= this.interletterSpace + letterSpacing(flags);
 
 			if ((flags & PrintFlags.Scale) != 0)
 			{

@@ -2,12 +2,17 @@ using TordeNo;
 namespace Snippets
 {
     /// <summary>
-    /// Bit flags that can be combined; 16 is not used.
+    /// Bit flags that can be combined.
     /// </summary>
     public enum PrintFlags : int
     {
         None = 0,
         Centered = 1,
+        Center = Centered,
+        HCenter = Centered,
+        Middle = 16,
+        VCenter = Middle,
+        LetterSpacing = 128,
         Colorize = 2,
         Alpha = 4,
         RightAlign = 8,

@@ -12,7 +12,7 @@ namespace Snippets
 	{
 		
 		private string bmpIndexFile;
-		private string ingameObjectFile;
+		public string ingameObjectFile;
 		public List<TileLayer> layerList = new List<TileLayer>();
 		public List<TileBmpInfo> bmpList = new List<TileBmpInfo>();
 		/// <summary>
@@ -57,7 +57,7 @@ namespace Snippets
 			
 			for (;;)
 			{
-				kmlStatus = kMLReader.readHeader(ref str, ref i);
+				kmlStatus = kMLReader.readHeader(out str, out i);
 				if (kmlStatus == KMLReaderStatus.EndOfFile)
 				{
 					return false;
@@ -122,7 +122,7 @@ namespace Snippets
 			
 			for (;;)
 			{
-				kmlStatus = kMLReader.readHeader(ref str, ref i);
+				kmlStatus = kMLReader.readHeader(out str, out i);
 				if (kmlStatus == KMLReaderStatus.EndOfFile)
 				{
 					return false;
@@ -185,7 +185,7 @@ namespace Snippets
 			kMLReader.setInputStream(ms);
 			for (;;)
 			{
-				kmlStatus = kMLReader.readHeader(ref str, ref i);
+				kmlStatus = kMLReader.readHeader(out str, out i);
 				if (kmlStatus != KMLReaderStatus.OK)
 					break;
 

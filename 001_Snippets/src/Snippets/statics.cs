@@ -66,40 +66,6 @@ namespace TordeNo
         FSM_LOAD_LEVEL_WAIT_THREAD,
         FSM_PLAYING
     }
-    /// <summary>
-    /// The position in this list is the value, so inserting an entry shifts all the ones after it.
-    /// </summary>
-    public enum ObjectType : int
-    {
-        PEDRA_AGAFABLE,
-        PLAYER_START,
-        RAT_START,
-        RAT_END,
-        TELEPORT,
-        UL_TUBE,
-        UR_TUBE,
-        DL_TUBE,
-        DR_TUBE,
-        LIFT1,
-        THROW_UP,
-        THROW_RIGHT,
-        THROW_DOWN,
-        THROW_LEFT,
-        BOMB,
-        SWITCH,
-        DOOR_BLUE,
-        DOOR_RED,
-        DOOR_GREEN,
-        NOTIFY,
-        VERTICAL_TUBE,
-        HORIZONTAL_TUBE,
-        PEDRA_NO_AGAFABLE,
-        CARGOL,
-        SHOP,
-        ENEMY1,
-        ENEMY2,
-        EGG
-    }
     internal struct Punt2D
     {
         public int x;

@@ -61,7 +61,7 @@ namespace TordeNo
 			for(int i = 0; i < tileList.Count; i++)
 			{
 				TileListItem tileListItem = tileList[i];
-				uint tileProp = g.map.layerList[tileListItem.nLayer].getTileProperty(tileListItem.posX, tileListItem.posY, PROP_ID.TILEPROP_EXPLOTABLE);
+				uint tileProp = g.map.layerList[tileListItem.nLayer].getTileProperty(tileListItem.posX, tileListItem.posY, (int)TileProp.DESTRUCTIBLE);
 				if(tileProp != 0)
 				{
 					xtileList.Add(tileList[i]);

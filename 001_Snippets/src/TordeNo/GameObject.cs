@@ -221,7 +221,7 @@ namespace TordeNo
         {
             // The tilt is scaled by 6 and clamped to ±1, so full speed is reached at about a sixth
             // of full tilt; the top speed is 3*256, i.e. 3 pixels per frame.
-            if(g.cfg.controlMethod==CONTROL_METHOD.ACCELEROMETER)
+            if(g.cfg.controlMethod==ControlMethod.Accelerometer)
             {
                 float x;
                 x= g.keyb.accelerometerNormalizedXAxis;
@@ -312,7 +312,7 @@ namespace TordeNo
             bool go = true;
             while (go)
             {
-                err = kml.readHeader(ref tokenStr, ref tokenSize);
+                err = kml.readHeader(out tokenStr, out tokenSize);
                 if (err != KMLReaderStatus.NONE) break; // it may happend because we have reach EOF
                 switch (tokenStr)
                 {
@@ -1247,7 +1247,7 @@ namespace TordeNo
                     if (g.currentLevel == 42 || g.currentLevel==55)
                         rng = 1;
 
-                    if ((cpp.rand() & 127) < rng )
+                    if ((g.random.getInt() & 127) < rng )
                     {
                         g.duckList[t].delayNextTurn = true;
                     }
@@ -2354,7 +2354,7 @@ namespace TordeNo
                         else
                         {
                             // Arming randomly picks one of the two fuse animations.
-                            if((cpp.rand()&1)!=0)
+                            if((g.random.getInt()&1)!=0)
                             {
                                 go.setSeq(Anim.Walk);
                             }

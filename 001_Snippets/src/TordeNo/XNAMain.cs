@@ -98,7 +98,7 @@ namespace TordeNo
 			base.OnDeactivated(sender, args);
 		}
 
-		protected override void OnExiting(object sender, EventArgs args)
+		protected override void OnExiting(object sender, ExitingEventArgs args)
 		{
 			g.mainFSM.OnExiting();
 			base.OnExiting(sender, args);

@@ -217,6 +217,10 @@ namespace TordeNo
 		
 		
 		public static int nBombsExplodedThisLevel;
+		/// <summary>
+		/// Chance in a level, restarted with each level so a replay meets the same numbers.
+		/// </summary>
+		public static DeterministicRandom random = new DeterministicRandom();
 		
 		public static GameObject ratEndHole = new GameObject();
 		public static int currentHole = 0;
@@ -322,6 +326,7 @@ namespace TordeNo
 		
 		public static KFont2 ingameFont = null;
 		public static KFont2 adiFont = null;
+		public static KFont2 raldarenFont = null;
 		
 		public static SpriteBatch spriteBatch
 		{

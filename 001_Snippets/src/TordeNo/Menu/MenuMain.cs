@@ -71,7 +71,7 @@ namespace TordeNo.Menu {
 			if (g.backPressed) {
 				g.backPressed = false;
 				Sound.playSfx(g.sfx.menuBack);
-				Environment.Exit(0);
+				g.mainFSM.Exit();
 			}
 
 			string result;
