@@ -259,11 +259,13 @@ namespace Android.Widget
 		}
 
 		/// <summary>
-		/// On desktop the game's window is its own OS window, not a view inside the layout, so
-		/// there is nothing to add.
+		/// On desktop the game's window is its own OS window, not a view inside the layout; the
+		/// mouse stands in for the touch screen of that view.
 		/// </summary>
 		public void AddView(Microsoft.Xna.Framework.GameWindow gameWindow, ViewGroup.LayoutParams layoutParams)
 		{
+			Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseTouchPoint = true;
+			Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseGestures = true;
 		}
 	}
 

@@ -13,7 +13,8 @@ namespace Snippets
 	{
 		static public void initialize()
 		{
-
+			// Local storage is the personal folder, made if it is missing.
+			System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.Create);
 		}
 		static Stream openAssetFile(string fn)
 		{

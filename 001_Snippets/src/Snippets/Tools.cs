@@ -284,12 +284,17 @@ namespace Snippets
 		}
 
 
+		/// <summary>
+		/// Hands the address to Android as a view request.
+		/// </summary>
 		public static void openBrowser(string url)
 		{
+			g.activity.StartActivity(new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(url)));
         }
 
 		public static void openMarketplace(string gameID)
 		{
+			openBrowser("market://details?id=" + gameID);
 		}
 
 		public static void openOurGames(int gameID, int onlineID)

@@ -67,6 +67,8 @@ namespace TordeNo
 										Snippets.Tools.forceExit(string.Format("Problems looking out for switches {0},{1},{2}", g.currentLevel, x, y), null);
 									}
 									doorSwitch.attachedSwitch = objectList[0];
+									// The colour row names the doors the switch opens: blue, then red.
+									doorSwitch.attachedSwitch.switchObjectType = ObjectType.DOOR_BLUE + difY / 2;
 									doorSwitchList.Add(doorSwitch);
 								}
 							}

@@ -1080,7 +1080,9 @@ namespace TordeNo
 
                 if(counter == g.duckList.Count)
                 {
-                    g.gameObjectList.Add(maleta);
+                    // An egg holds no object unless one was given to it.
+                    if(maleta != null)
+                        g.gameObjectList.Add(maleta);
                     return false;
                 }
 

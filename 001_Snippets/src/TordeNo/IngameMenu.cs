@@ -102,6 +102,7 @@ namespace TordeNo {
 						Sound.playSfx(g.sfx.menuSelect, 1.0f);
 						break;
 					case "control":
+						g.cfg.controlMethod = (ControlMethod)(((int)g.cfg.controlMethod + 1) % 3);
 						Sound.playSfx(g.sfx.menuSelect, 1.0f);
 						break;
 					case "saveVideo":

@@ -46,29 +46,36 @@ namespace TordeNo
 		/// </summary>
 		public void LoadContent()
 		{
-			g.screenWidth = g.GraphicsDevice.PresentationParameters.BackBufferWidth;
-			g.screenHeight = g.GraphicsDevice.PresentationParameters.BackBufferHeight;
 			g.guiWidth = g.gameWidth = 800;
 			g.guiHeight = g.gameHeight = 480;
+			updateScreenSize();
 			g.guiSpriteBatch = new SpriteBatch(g.GraphicsDevice);
 			g.gameSpriteBatch = new SpriteBatch(g.GraphicsDevice);
 			RectangleDrawer.createTexture(g.GraphicsDevice);
-			GestureManager.setGUITransformationParameters(0, 0, (float)g.guiWidth / g.screenWidth, (float)g.guiHeight / g.screenHeight);
 			g.game = new GameClass();
 			g.map = new TileMap();
 
-			g.ingameFont = loadFont("fonts/ingame", 28, 24);
-			g.adiFont = loadFont("fonts/adi", 64, 60);
-			g.raldarenFont = loadFont("fonts/raldaren", 64, 60);
+			g.ingameFont = loadFont("fonts/ingame", 26, 24, 7);
+			g.adiFont = loadFont("fonts/adi", 62, 60, 18);
+			g.raldarenFont = loadFont("fonts/raldaren", 62, 60, 16);
 		}
 
-		static KFont2 loadFont(string name, int rowHeight, int fontHeight)
+		static KFont2 loadFont(string name, int rowHeight, int fontHeight, int spaceWidth)
 		{
 			KFont2 font = new KFont2(0);
 			font.loadDorrarenFont(g.Content, name, rowHeight, fontHeight);
-			font.spaceWidth = fontHeight / 3;
-			font.interletterSpace = fontHeight / 20;
+			font.spaceWidth = spaceWidth;
 			return font;
+		}
+
+		/// <summary>
+		/// The GUI and the game are drawn scaled to the back buffer, which full screen may resize.
+		/// </summary>
+		static void updateScreenSize()
+		{
+			g.screenWidth = g.GraphicsDevice.PresentationParameters.BackBufferWidth;
+			g.screenHeight = g.GraphicsDevice.PresentationParameters.BackBufferHeight;
+			GestureManager.setGUITransformationParameters(0, 0, (float)g.guiWidth / g.screenWidth, (float)g.guiHeight / g.screenHeight);
 		}
 
 		public void OnActivated()
@@ -166,6 +173,7 @@ namespace TordeNo
 
 		public void Update(TordeNoTime t)
 		{
+			updateScreenSize();
 			GestureManager.Update(t);
 			bool backDown = GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed || Keyboard.GetState().IsKeyDown(Keys.Escape);
 			if (backDown && !backWasDown)
@@ -368,8 +376,14 @@ namespace TordeNo
 			string file = string.Format("levels/level{0}.map", g.currentLevel);
 			new KThread(delegate
 			{
-				levelFileLoaded = g.map.loadMap(file);
-				threadFinished = true;
+				try
+				{
+					levelFileLoaded = g.map.loadMap(file);
+				}
+				finally
+				{
+					threadFinished = true;
+				}
 			}).Start();
 			g.status = FSMStatus.FSM_LOAD_LEVEL_WAIT_THREAD;
 		}

@@ -39,10 +39,19 @@ namespace TordeNo
 			}
 			float v = g.cfg.duckSound ? Math.Min(volume * g.cfg.sfxVolume, 1f) : 0f;
 			g.sfx.duckSoundInstance.Volume = v;
-			if (v > 0 && g.sfx.duckSoundInstance.State != SoundState.Playing)
-				g.sfx.duckSoundInstance.Play();
-			else if (v <= 0)
+			if (v <= 0)
 				stopDuckSound();
+			else if (g.sfx.duckSoundInstance.State != SoundState.Playing)
+			{
+				try
+				{
+					g.sfx.duckSoundInstance.Play();
+				}
+				catch (InstancePlayLimitException)
+				{
+					// Every voice is busy: the duck sound starts on a later frame.
+				}
+			}
 		}
 
 		public static void stopDuckSound()

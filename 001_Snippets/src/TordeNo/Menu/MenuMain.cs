@@ -36,6 +36,7 @@ namespace TordeNo.Menu {
 		}
 
 		public override void Initialize() {
+			handleOurAdvert();
 			Sound.stopDuckSound();
 		}
 
@@ -186,6 +187,7 @@ namespace TordeNo.Menu {
 			g.guiSpriteBatch.Draw(g.img.backgroundMenuImage, bgRect, Color.White);
 
 			renderOptions(g.tordeNoTime);
+			renderGameAd();
 
 			g.guiSpriteBatch.End();
 		}

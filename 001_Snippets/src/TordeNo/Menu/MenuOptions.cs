@@ -62,6 +62,7 @@ namespace TordeNo.Menu {
                         Sound.playSfx(g.sfx.menuSelect);
                         break;
                     case "control":
+                        g.cfg.controlMethod = (ControlMethod)(((int)g.cfg.controlMethod + 1) % 3);
                         Sound.playSfx(g.sfx.menuSelect);
                         break;
                     case "sensitivity":
