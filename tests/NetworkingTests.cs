@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -24,6 +25,7 @@ public class NetworkingTests : IDisposable
 
 	public NetworkingTests()
 	{
+		GameDriver.boot();
 		var l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();
 		port = ((IPEndPoint)l.LocalEndpoint).Port;
@@ -62,26 +64,26 @@ public class NetworkingTests : IDisposable
 
 	static void reportCrash(string text)
 	{
-		g.loadPassed = true;
 		CrashReportHelper.reportUnhandledException(new Exception(text));
-		g.loadPassed = false;
 	}
 
 	[Fact]
-	public void debugLineArrives()
+	public void aMissingTexturesWarningArrivesAsADebugLine()
 	{
 		startServer();
-		NetSend.debugLog(-1, "Warning: Error loading texture a.png", "DEBUG_LOG");
-		Assert.True(received("log", "-1\tDEBUG_LOG\tWarning: Error loading texture a.png"));
+		Tools.safeLoadTexture2D("gfx/missing");
+		Assert.True(received("log", "-1\tDEBUG_LOG\tWarning: Error loading texture gfx/missing"));
 	}
 
 	[Fact]
-	public void crashReportArrives()
+	public void anUnhandledExceptionIsReportedAndTheGameSaved()
 	{
 		startServer();
-		reportCrash("crash-b");
+		typeof(CrashReportHelper).GetMethod("CurrentDomain_UnhandledException", BindingFlags.NonPublic | BindingFlags.Static)
+			.Invoke(null, new object[] { null, new UnhandledExceptionEventArgs(new Exception("crash-b"), false) });
 		Assert.True(received("crash", "{stackTrace,"));
 		Assert.True(received("crash", "crash-b"));
+		Assert.NotNull(FileIO.readLocalFile("commonData.kml"));
 	}
 
 	[Fact]
@@ -101,12 +103,13 @@ public class NetworkingTests : IDisposable
 	}
 
 	[Fact]
-	public void downloadedAdImageLandsInLocalStorage()
+	public void anOwnAdImageMissingFromTheContentIsDownloadedIntoLocalStorage()
 	{
 		Directory.CreateDirectory(dir + "/files/ads/img");
-		File.WriteAllBytes(dir + "/files/ads/img/x.png", new byte[] { 1, 2, 3 });
+		File.WriteAllBytes(dir + "/files/ads/img/ad5.png", new byte[] { 1, 2, 3 });
 		startServer();
-		NetSend.downloadFile("/ads/img/x.png");
-		Assert.True(until(() => FileIO.readLocalFile("x.png")?.ToArray().SequenceEqual(new byte[] { 1, 2, 3 }) == true));
+		g.ownAds.reloadOwnAdInformation();
+		Assert.True(until(() => FileIO.readLocalFile("ad5.png")?.ToArray().SequenceEqual(new byte[] { 1, 2, 3 }) == true));
+		Assert.Null(FileIO.readLocalFile("ad3.png"));
 	}
 }

@@ -15,7 +15,7 @@ namespace TordeNo
 			"Press action on a bomb to light it. It breaks the cracked blocks around it.",
 			"Stand on a teleport and press action to travel.",
 		};
-		static int currentMessage = -1;
+		internal static int currentMessage = -1;
 
 		public static void generateGameMessages()
 		{

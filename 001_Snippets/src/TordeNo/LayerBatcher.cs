@@ -112,7 +112,7 @@ namespace TordeNo
 				if (vertices[n] == null)
 					continue;
 				LayerBatch lb = new LayerBatch() { tex = g.map.bmpList[n].tex, x = bx, y = by, w = bw, h = bh };
-				lb.vertexBuffer = new VertexBuffer(g.GraphicsDevice, typeof(VertexPositionTexture), vertices[n].Count, BufferUsage.WriteOnly);
+				lb.vertexBuffer = new VertexBuffer(g.GraphicsDevice, typeof(VertexPositionTexture), vertices[n].Count, BufferUsage.None);
 				lb.vertexBuffer.SetData(vertices[n].ToArray());
 				layersPerBmp[n].Add(lb);
 				blockBatches[b].Add(lb);
