@@ -245,6 +245,9 @@ namespace Android.Widget
 {
 	using Android.Content;
 	using Android.Views;
+	using Microsoft.Xna.Framework;
+	using Microsoft.Xna.Framework.Input;
+	using Microsoft.Xna.Framework.Input.Touch;
 
 	public enum LayoutRules
 	{
@@ -264,8 +267,38 @@ namespace Android.Widget
 		/// </summary>
 		public void AddView(Microsoft.Xna.Framework.GameWindow gameWindow, ViewGroup.LayoutParams layoutParams)
 		{
-			Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseTouchPoint = true;
-			Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseGestures = true;
+			TouchPanel.EnableMouseTouchPoint = true;
+			TouchPanel.EnableMouseGestures = true;
+			Game game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			game.Components.Add(new MouseTouchScreen(game));
+		}
+	}
+
+	/// <summary>
+	/// The game view's touch screen on desktop: each update the mouse's left button is handed to
+	/// MonoGame's touch panel as a touch, as MonoGame's own Windows platform does with the mouse.
+	/// That entry point is internal to MonoGame, so it is reached by reflection.
+	/// </summary>
+	class MouseTouchScreen : GameComponent
+	{
+		static readonly MethodInfo addEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static,
+			new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) });
+		bool wasDown;
+
+		public MouseTouchScreen(Game game) : base(game)
+		{
+		}
+
+		public override void Update(GameTime gameTime)
+		{
+			MouseState mouse = Mouse.GetState();
+			bool down = mouse.LeftButton == ButtonState.Pressed;
+			if (down || wasDown)
+			{
+				TouchLocationState state = !down ? TouchLocationState.Released : wasDown ? TouchLocationState.Moved : TouchLocationState.Pressed;
+				addEvent.Invoke(null, new object[] { 1, state, new Vector2(mouse.X, mouse.Y), true });
+			}
+			wasDown = down;
 		}
 	}
 
