@@ -19,13 +19,14 @@ using Xunit;
 public class NetworkingTests : IDisposable
 {
 	readonly string dir = Directory.CreateTempSubdirectory("net").FullName;
-	readonly string oldHome = Environment.GetEnvironmentVariable("HOME");
+	readonly string oldHome;
 	readonly int port;
 	Process server;
 
 	public NetworkingTests()
 	{
 		GameDriver.boot();
+		oldHome = Environment.GetEnvironmentVariable("HOME");
 		var l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();
 		port = ((IPEndPoint)l.LocalEndpoint).Port;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using System.IO;
 using Microsoft.Xna.Framework.Input;
+using Snippets;
 using TordeNo;
 using TordeNo.Menu;
 using Xunit;
@@ -94,7 +94,7 @@ public class ReplayTests
 			GameDriver.step();
 			Assert.Equal(played[i], (g.krusty.x, g.krusty.y, g.duckList.Count > 1 ? g.duckList[1].x : 0));
 		}
-		File.Delete(Path.Combine(GameDriver.home, "Documents", "solution7.kml"));
+		FileIO.eraseLocalFile("solution7.kml");
 	}
 
 	[Fact]
