@@ -134,6 +134,20 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void theDevicesTiltWalksThePlayerInAccelerometerMode()
+	{
+		GameDriver.startLevel(1, ControlMethod.Accelerometer);
+		Android.Hardware.Accelerometer.Values[0] = 9.8f;
+		GameDriver.step(20);
+		Android.Hardware.Accelerometer.Values[0] = 0;
+		Assert.True(GameDriver.playerX() > 80);
+		GameDriver.step(2);
+		int x = GameDriver.playerX();
+		GameDriver.step(5);
+		Assert.Equal(x, GameDriver.playerX());
+	}
+
+	[Fact]
 	public void actionLastsOneUpdateAndJumpWaitsUntilReleased()
 	{
 		GameDriver.startLevel(2);

@@ -20,7 +20,7 @@ namespace TordeNo
 			}
 			catch (InstancePlayLimitException)
 			{
-				// Too many sounds at once: this one is dropped.
+				// Every voice is busy: this sound is dropped.
 			}
 		}
 
