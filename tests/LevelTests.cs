@@ -45,6 +45,7 @@ public class LevelTests
 		GameDriver.startLevel(1, ControlMethod.InScreenControls);
 		Assert.Equal(2, g.map.layerList.Count);
 		Assert.Equal(1, countType(ObjectType.PEDRA_AGAFABLE));
+		Assert.Equal(1, countType(ObjectType.DOOR_BLUE));
 		Assert.Equal((40, 352), (g.levelIniX, g.levelIniY));
 		Assert.Equal((40, 352), (g.krusty.x >> 8, g.krusty.y >> 8));
 		Assert.Equal(6, g.krusty.life);
@@ -345,7 +346,7 @@ public class LevelTests
 			Color[] shot = screen();
 			int n = 0;
 			for (int y = 260; y < 330; y++)
-				for (int x = 0; x < 300; x++)
+				for (int x = 0; x < 500; x++)
 					if (shot[x + y * g.screenWidth] == Color.White)
 						n++;
 			return n;

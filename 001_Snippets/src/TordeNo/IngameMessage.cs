@@ -53,7 +53,7 @@ namespace TordeNo
 			if (g.currentLevel != 1)
 				return;
 			bool keyboard = g.cfg.controlMethod == ControlMethod.Keyboard;
-			int x = g.levelIniX - (int)g.cameraPos.X, y = g.levelIniY - (int)g.cameraPos.Y;
+			int x = g.levelIniX + 100 - (int)g.cameraPos.X, y = g.levelIniY - (int)g.cameraPos.Y;
 			print(x, y - 70, keyboard ? "ARROWS: WALK   UP: JUMP" : "PAD: WALK   LOWER RIGHT: JUMP");
 			print(x, y - 58, keyboard ? "DOWN: GRAB / DROP   SPACE: ACTION" : "RIGHT: GRAB / DROP   UPPER RIGHT: ACTION");
 			print(g.ratEndHole.x - (int)g.cameraPos.X, g.ratEndHole.y - (int)g.cameraPos.Y - 40, "LEAD EVERY DUCK HERE");
