@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Snippets;
@@ -158,15 +157,5 @@ static class GameDriver
 		touch(1, TouchLocationState.Released, guiX, guiY);
 		step();
 		step();
-	}
-
-	public static void screenshot(string file)
-	{
-		Color[] data = new Color[g.screenWidth * g.screenHeight];
-		g.GraphicsDevice.GetBackBufferData(data);
-		Texture2D t = new Texture2D(g.GraphicsDevice, g.screenWidth, g.screenHeight);
-		t.SetData(data);
-		using (FileStream fs = File.Create(file))
-			t.SaveAsPng(fs, g.screenWidth, g.screenHeight);
 	}
 }
