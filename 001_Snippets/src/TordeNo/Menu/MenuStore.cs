@@ -44,8 +44,8 @@ namespace TordeNo.Menu {
 
 			MenuGenerator.RtDraw();
 			List<InAppInfo> products = g.inAppManager.getInAppPurchaseList();
-			g.adiFont.setScale(.45f);
 			if (products == null) {
+				g.adiFont.setScale(.45f);
 				g.adiFont.print(g.guiSpriteBatch, g.guiWidth / 2, 220, "THE STORE IS NOT AVAILABLE", PrintFlags.Centered);
 			}
 			else {
