@@ -14,7 +14,7 @@ using Xunit;
 /// </summary>
 public class LevelTests
 {
-	static Color[] screen()
+	internal static Color[] screen()
 	{
 		Color[] data = new Color[g.screenWidth * g.screenHeight];
 		g.GraphicsDevice.GetBackBufferData(data);

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Android.App;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
 using play.billing.v3;
 using Snippets;
@@ -187,5 +188,29 @@ public class MenuTests
 		g.cfg.llistaComprats.Clear();
 		g.inAppManager.setComprats(g.cfg.llistaComprats);
 		g.inAppManager.refreshPurchasedItems();
+	}
+
+	[Fact]
+	public void nowFreeAfterALevelIsDrawnAsAtBoot()
+	{
+		// The strip above the game advert's picture, where "NOW FREE!" begins.
+		Color[] strip()
+		{
+			Color[] shot = LevelTests.screen();
+			return Enumerable.Range(0, 20 * g.screenHeight / g.guiHeight)
+				.SelectMany(y => shot.Skip(y * g.screenWidth + 540 * g.screenWidth / g.guiWidth).Take(260 * g.screenWidth / g.guiWidth)).ToArray();
+		}
+		GameDriver.mainMenu();
+		// The loading screen leaves the in-game font at its own size.
+		g.ingameFont.setScale(1f);
+		GameDriver.step();
+		Color[] atBoot = strip();
+		// Level 2 draws its title at twice the size; MENU, then MAIN MENU.
+		GameDriver.startLevel(2);
+		GameDriver.step(5);
+		GameDriver.tap(736, 66);
+		GameDriver.tap(200, 351);
+		Assert.IsType<MenuMain>(top());
+		Assert.Equal(atBoot, strip());
 	}
 }

@@ -287,6 +287,7 @@ namespace TordeNo {
 
 
 			if (g.gameOver) {
+				g.raldarenFont.setScale(1f);
 				g.raldarenFont.print(g.guiSpriteBatch, g.guiWidth / 2, 90,
 					"OUT OF ENERGY!",
 					Snippets.PrintFlags.Centered);

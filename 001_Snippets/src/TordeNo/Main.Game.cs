@@ -368,6 +368,7 @@ using Android.Content;
         }
 		public static void renderMonedaAmbPreu(int x, int y, int preu){
 	            g.mspMan.render(g.guiSpriteBatch, g.objects1Anim, 20, x, y, 0, false, 255, 3.0f);
+	            g.ingameFont.setScale(1f);
 	            g.ingameFont.print(g.guiSpriteBatch, x+15, y, string.Format("x{0}", preu), PrintFlags.Centered);
 	        }
 

@@ -75,7 +75,6 @@ namespace TordeNo
 				int sprite = g.shopObjectList[n].getSprite(), x1, y1, x2, y2;
 				gt.getSpriteMetrics(gt.getObjectsMSP(), sprite, out x1, out y1, out x2, out y2);
 				g.mspMan.render(g.guiSpriteBatch, gt.getObjectsMSP(), sprite, r.X + 24 - x1 * 3, r.Y + 8 - y1 * 3, 0, false, 255, 3f);
-				g.ingameFont.setScale(1f);
 				GameClass.renderMonedaAmbPreu(r.X + 30, r.Y + 100, getPrice(g.shopObjectList[n].objType));
 				InvisibleButton.place("shop" + n, g.guiSpriteBatch, r);
 			}

@@ -69,6 +69,7 @@ namespace TordeNo.Menu {
                 outputOption("", "UI: Lira Okonda", 3);
             }
             else {
+                g.defaultFont.setScale(1f);
                 for (int i = 0; i < g.logText.Count(); i++) {
                     g.defaultFont.print(g.spriteBatch, 40, 160 + i * 19, g.logText[i]);
                 }

@@ -129,6 +129,7 @@ namespace TordeNo.Menu {
 			InvisibleButton.place("downloadGame", g.guiSpriteBatch, x, y, w, w);
 
 			g.guiSpriteBatch.Draw(ourGameAd, new Vector2(x + 13, y + 12), Color.White);
+			g.ingameFont.setScale(1f);
 			g.ingameFont.print(g.guiSpriteBatch, x + w / 2, y, "NOW FREE!", PrintFlags.Centered);
 		}
 
