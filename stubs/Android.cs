@@ -402,14 +402,14 @@ namespace Android.App
 				openOnDesktop(intent.Data.ToString());
 		}
 
+		/// <summary>
+		/// Process.Start finds xdg-open on the PATH; where there is none, the address goes nowhere.
+		/// </summary>
 		static void openOnDesktop(string address)
 		{
 			try
 			{
-				string opener = findExecutable("xdg-open");
-				if (opener == null)
-					return;
-				ProcessStartInfo info = new ProcessStartInfo(opener);
+				ProcessStartInfo info = new ProcessStartInfo("xdg-open");
 				info.ArgumentList.Add(address);
 				info.UseShellExecute = false;
 				using (Process.Start(info))
@@ -419,25 +419,6 @@ namespace Android.App
 			catch
 			{
 			}
-		}
-
-		static string findExecutable(string name)
-		{
-			if (OperatingSystem.IsWindows())
-				return null;
-			string path = Environment.GetEnvironmentVariable("PATH");
-			if (string.IsNullOrEmpty(path))
-				return null;
-			const UnixFileMode anyExecute = UnixFileMode.UserExecute | UnixFileMode.GroupExecute | UnixFileMode.OtherExecute;
-			foreach (string dir in path.Split(Path.PathSeparator))
-			{
-				if (dir.Length == 0)
-					continue;
-				string candidate = Path.Combine(dir, name);
-				if (File.Exists(candidate) && (File.GetUnixFileMode(candidate) & anyExecute) != 0)
-					return candidate;
-			}
-			return null;
 		}
 	}
 }
