@@ -104,6 +104,27 @@ public class NetworkingTests : IDisposable
 	}
 
 	[Fact]
+	public void aTrackedLogArrivesWholeWhateverItsBase64Holds()
+	{
+		var listener = new HttpListener();
+		listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+		listener.Start();
+		FieldInfo address = typeof(MIVENORTracker).GetField("webServiceAddress", BindingFlags.NonPublic | BindingFlags.Instance);
+		object old = address.GetValue(g.mivenorTracker);
+		address.SetValue(g.mivenorTracker, $"http://127.0.0.1:{port}/log.php");
+		// A run of '~' gives "fn5+" in base64 at any offset.
+		g.mivenorTracker.track("loading failed ~~~~~~ ???");
+		var request = listener.GetContextAsync();
+		bool arrived = request.Wait(5000);
+		address.SetValue(g.mivenorTracker, old);
+		Assert.True(arrived);
+		string data = request.Result.Request.QueryString["data"];
+		request.Result.Response.Close();
+		listener.Stop();
+		Assert.EndsWith("\nloading failed ~~~~~~ ???", Encoding.UTF8.GetString(Convert.FromBase64String(data)));
+	}
+
+	[Fact]
 	public void anOwnAdImageMissingFromTheContentIsDownloadedIntoLocalStorage()
 	{
 		Directory.CreateDirectory(dir + "/files/ads/img");

@@ -5,7 +5,7 @@ using TordeNo;
 using Xunit;
 
 /// <summary>
-/// Rules the jobs rest on: time, text, sound, locks and the trackers' user.
+/// Rules the jobs rest on: time, text, sound, locks, the trackers' user and the save file's writer.
 /// </summary>
 public class RulesTests
 {
@@ -59,6 +59,12 @@ public class RulesTests
 		Assert.True(GTools.isLevelLocked(1, 1));
 		Assert.Equal(1, g.mainFSM.getRealLevel(0, 0));
 		Assert.Equal(56, g.mainFSM.getRealLevel(6, 7));
+	}
+
+	[Fact]
+	public void aBinaryPropertyWrittenToAStreamReportsSuccess()
+	{
+		Assert.True(new KMLWriter(new System.IO.MemoryStream()).writeBinaryProperty("stackTrace", new byte[] { 1, 2 }));
 	}
 
 	[Fact]

@@ -21,7 +21,10 @@ namespace Snippets
 		/// </summary>
 		public byte readU8 ()
 		{
-			return (byte)ReadByte ();
+			int b = ReadByte ();
+			if (b == -1)
+				throw new EndOfStreamException ();
+			return (byte)b;
 		}
 
 		/// <summary>

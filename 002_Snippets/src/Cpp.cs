@@ -161,7 +161,7 @@ namespace Snippets
 
 		public static string removeExtension(string filename)
 			{
-			int n = filename.IndexOf ('.');
+			int n = filename.LastIndexOf ('.');
 			if (n != -1)
 				return filename.Substring (0, n);
 			return filename;
@@ -177,7 +177,7 @@ namespace Snippets
 		}
 		public static void yield()
 		{
-			 Task.Yield ();
+			 System.Threading.Thread.Yield ();
 		}
 	}
 

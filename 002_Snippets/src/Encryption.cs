@@ -117,6 +117,7 @@ namespace Snippets
 
 		public  byte[] encryptToArray (byte[] data, string maskedPassword)
 		{
+			data = (byte[])data.Clone ();
 			string _maskedPassword = "";
 			for (int i = 0; i < maskedPassword.Length; i++) {
 				_maskedPassword += maskedPassword.Substring (maskedPassword.Length - 1 - i, 1);

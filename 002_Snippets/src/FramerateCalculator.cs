@@ -43,7 +43,7 @@ namespace Snippets
 			nFrame++;
 			if (nFrame >= 50) {
 				double segons = (kgt.totalMilis - startCountingTime) / 1000.0;
-				frameRateLastFrames = (nFrame) / segons;
+				frameRateLastFrames = (nFrame - 1) / segons;
 
 				nFrame = 0;
 

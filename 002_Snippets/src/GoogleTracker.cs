@@ -98,9 +98,9 @@ namespace Snippets
                         orderRequest = string.Format("v=1");
                         orderRequest += string.Format("&tid={0}", trackingID);
                         orderRequest += string.Format("&cid={0}", userID);
-                        orderRequest += string.Format("&an={0}", appName);
+                        orderRequest += string.Format("&an={0}", Uri.EscapeDataString(appName));
                         orderRequest += string.Format("&t=appview");
-                        orderRequest += string.Format("&cd={0}", pageName);
+                        orderRequest += string.Format("&cd={0}", Uri.EscapeDataString(pageName));
                         orderRequest += string.Format("&av={0}", appVersion);
                         str.Write(orderRequest);
                     }
@@ -164,10 +164,10 @@ namespace Snippets
                         orderRequest = string.Format("v=1");
                         orderRequest += string.Format("&tid={0}", trackingID);
                         orderRequest += string.Format("&cid={0}", userID);
-                        orderRequest += string.Format("&an={0}", appName);
+                        orderRequest += string.Format("&an={0}", Uri.EscapeDataString(appName));
                         orderRequest += string.Format("&t=event");
-                        orderRequest += string.Format("&ec={0}", category);
-                        orderRequest += string.Format("&ea={0}", action);
+                        orderRequest += string.Format("&ec={0}", Uri.EscapeDataString(category));
+                        orderRequest += string.Format("&ea={0}", Uri.EscapeDataString(action));
                         str.Write(orderRequest);
                     }
                     if (exitApp())
@@ -224,7 +224,7 @@ namespace Snippets
                         orderRequest = string.Format("v=1");
                         orderRequest += string.Format("&tid={0}", trackingID);
                         orderRequest += string.Format("&cid={0}", userID);
-                        orderRequest += string.Format("&an={0}", appName);
+                        orderRequest += string.Format("&an={0}", Uri.EscapeDataString(appName));
                         orderRequest += string.Format("&t=appview");
                         orderRequest += string.Format("&av={0}", appVersion);
                         orderRequest += string.Format("&cd=start");

@@ -163,11 +163,11 @@ namespace Snippets
 			string str;
 			if (dataLength != -1) {
 				if (dataLength < maxStringDataLength) {
-					input.Read (stringData, 0, dataLength);
+					input.ReadAtLeast (stringData.AsSpan (0, dataLength), dataLength, false);
 					str = Encoding.UTF8.GetString (stringData, 0, dataLength); // Rellena la cadena con caracteres para que no crashee
 				} else {
 					byte[] temp = new byte[dataLength];
-					input.Read (temp, 0, dataLength);
+					input.ReadAtLeast (temp, dataLength, false);
 					str = Encoding.UTF8.GetString (temp, 0, dataLength); // Rellena la cadena con caracteres para que no crashee
 				}
 			} else {
@@ -248,7 +248,7 @@ namespace Snippets
 		/// <param name="length">Length.</param>
 		public void readBinaryData (byte[] data, int length)
 		{
-			input.Read (data, 0, length);
+			input.ReadAtLeast (data.AsSpan (0, length), length, false);
 		}
 
 		/// <summary>
@@ -259,7 +259,7 @@ namespace Snippets
 			if (lastLength < 0)
 				throw new Exception ("ReadBinData " + lastLength);
 			byte[] data = new byte[lastLength];
-			input.Read (data, 0, lastLength);
+			input.ReadAtLeast (data, lastLength, false);
 			return data;
 		}
 
@@ -276,7 +276,7 @@ namespace Snippets
 			try {
 				object o;
 				byte[] data = new byte[lastLength];
-				input.Read (data, 0, lastLength);
+				input.ReadAtLeast (data, lastLength, false);
 				MemoryStream memoryDataStream = new MemoryStream (data);
 				XmlSerializer serializer = new XmlSerializer (typeofTipus);
 				XmlReaderSettings settings = new XmlReaderSettings ();

@@ -16,11 +16,11 @@ namespace Snippets
 		}
 		/// <summary>
 		/// Returns the value of the first entry with a matching key, so later duplicates are
-		/// ignored. Before setList is called, the result is an empty string.
+		/// ignored. Before setList is called, the result is defaultValue.
 		/// </summary>
 		public string readString(string key, string defaultValue)
 		{
-			if (llista == null) return "";
+			if (llista == null) return defaultValue;
 			for (int a=0;a<llista.Count();a++)
 				if (llista[a].key == key)
 					return llista[a].value;

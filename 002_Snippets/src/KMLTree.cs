@@ -82,6 +82,8 @@ namespace Snippets
 				// through lastKey.
 				if (tabLevel != kml.getTabLevel()) {
 					if (kml.getTabLevel() == tabLevel+1) {
+						if (childList.Count() == 0)
+							return false;
 						KMLTree lastNode = childList[childList.Count() - 1];
 						
 						lastKey = key;

@@ -101,7 +101,7 @@ namespace Snippets
 			byte[] bdata2 = System.Text.Encoding.UTF8.GetBytes(text);
 			output.Write(bdata2,0,bdata2.Count());
 			
-			return false;
+			return true;
 		}
 		
 		/// <summary>
@@ -113,9 +113,7 @@ namespace Snippets
 			XmlSerializer x = new XmlSerializer (obj.GetType ());
 			x.Serialize (ms, obj);
 				
-			writeBinaryProperty(key,ms.ToArray());
-		
-			return true;
+			return writeBinaryProperty(key,ms.ToArray());
 		}
 
 		public void close() {

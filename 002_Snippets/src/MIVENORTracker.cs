@@ -67,7 +67,7 @@ namespace Snippets
             string data = Convert.ToBase64String(System.Text.UTF8Encoding.UTF8.GetBytes(msg));
 
             string uri = string.Format("{0}?p={1}&g={2}&v={3}&os={4}&b=0&data={5}", webServiceAddress, platform, gameID, version,
-                osVersion, data);
+                osVersion, Uri.EscapeDataString(data));
 
             var httpWebRequest = (HttpWebRequest)WebRequest.Create(uri);
             httpWebRequest.Method = "GET";
