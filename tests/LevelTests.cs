@@ -264,6 +264,18 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void aOneWayPlatformHoldsFromAboveWhereverItsLayerSits()
+	{
+		GameDriver.startLevel(1);
+		TileLayer layer = new TileLayer();
+		int top = 5 << 11;
+		layer.create(0, top, 1, 1);
+		layer.setTile(0, 0, new TileData { bmpID = (byte)g.map.bmpList.FindIndex(b => b.filename.Contains("platform")) });
+		Assert.False(layer.checkSpace(0, top, 2048, top + 1024, 0, top));
+		Assert.True(layer.checkSpace(0, top, 2048, top + 1024, 0, top + 1024));
+	}
+
+	[Fact]
 	public void theSwitchOpensTheDoorOfItsColour()
 	{
 		GameDriver.startLevel(10);

@@ -48,9 +48,9 @@ namespace Snippets
 				if (ks == KMLReaderStatus.EndOfFile)
 					return false;
 				if (ks != KMLReaderStatus.OK)
-					break;
+					return false;
 
-				// Unreachable, since any non-OK status already broke out above.
+				// Unreachable, since any non-OK status already returned above.
 				if (ks == KMLReaderStatus.Error)
 					return false;
 				
@@ -155,6 +155,10 @@ namespace Snippets
 					f.timeToNext = cpp.atoi(tokens[1]);
 					f.flags = cpp.atoi(tokens[2]);
 					currSeq.frame.Add(f);
+				}
+				else
+				{
+					kmlr.skip();
 				}
 			}
 

@@ -38,6 +38,7 @@ namespace Snippets
 
 	    	MemoryStream ms = new MemoryStream();
 		    s.CopyTo(ms);
+		    s.Dispose();
 		    // The copy is rewrapped so the returned stream starts at position 0.
 		    ms = new MemoryStream(ms.ToArray());
 		    return ms;
@@ -84,9 +85,9 @@ namespace Snippets
 	    	return readLocalFile(fn);
 	    }
 	    
-	    static public void writeRoamingFile(string fn, MemoryStream ms)
+	    static public bool writeRoamingFile(string fn, MemoryStream ms)
 	    {
-	    	writeLocalFile(fn, ms);
+	    	return writeLocalFile(fn, ms);
 	    }
 	    static string getLocalFileName(string fn)
 	    {
@@ -103,9 +104,9 @@ namespace Snippets
 	    	return readGenericFile(getLocalFileName(fn));
 	    }
 	    
-	    static public void writeLocalFile(string fn, MemoryStream ms)
+	    static public bool writeLocalFile(string fn, MemoryStream ms)
 	    {
-	    	writeGenericFile(getLocalFileName(fn), ms);
+	    	return writeGenericFile(getLocalFileName(fn), ms);
 	    }
 
 	    static public bool localFileExists(string fn)
@@ -138,22 +139,25 @@ namespace Snippets
 	    		return false;
 	    	}
 	    }
-	    static void writeGenericFile(string fn, MemoryStream ms)
+	    static bool writeGenericFile(string fn, MemoryStream ms)
 	    {
 	    	try
 	    	{
-				// FileMode.Create truncates any existing file, so a failed write can leave it
-				// empty; errors are swallowed.
-				using (var stream = new FileStream(fn, FileMode.Create, FileAccess.Write)) 
+				// Written beside the file and then moved over it, so a failed write leaves the
+				// old file whole; false tells the caller that nothing was saved.
+				using (var stream = new FileStream(fn + ".tmp", FileMode.Create, FileAccess.Write)) 
 				{
 		    		byte[] array = ms.ToArray();
 		    		stream.Write(array, 0, (int)ms.Length);
 		   		    stream.Close();
 				}
+				File.Move(fn + ".tmp", fn, true);
+				return true;
 	    	}
 	    	catch(Exception e)
 	    	{
 	    		cpp.unused(e);
+	    		return false;
 	    	}
 	    }
 	}

@@ -423,6 +423,12 @@ namespace Snippets
 			for (i = 0; i < text.Length; i++)
 			{
 				char letter = text[i];
+				// As in print: carriage returns take no room, and other characters it cannot
+				// draw are measured as the '?' it draws.
+				if (letter == '\r')
+					continue;
+				if (letter < 0x20 || letter >= charList.Count() + 32)
+					letter = '?';
 				if (letter == ' ')
 				{
 					// Spaces and unknown characters add unscaled widths here; scaling is applied
@@ -538,7 +544,7 @@ namespace Snippets
 
 		public bool allCharactersPrintable(string str)
 		{
-			if (str == null)
+			if (str == null || charList == null)
 			{
 				return false;
 			}

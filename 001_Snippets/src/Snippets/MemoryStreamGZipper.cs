@@ -59,7 +59,7 @@ namespace Snippets
 
 						bigBuffer.Write(buffer, 0, localSize);
 					}
-					while (localSize == buffer.Length);
+					while (localSize > 0);
 					
 					bigBuffer.Seek(0, SeekOrigin.Begin);
 					return bigBuffer;

@@ -171,8 +171,8 @@ namespace Snippets
 						//It's collidable
 						ret = tbi.getTileProperty(subTileX, subTileY, 3, 1);
 						// Bit 3 marks a one-way platform: it blocks only when the previous Y lies
-						// at or above the tile's top.
-						if ((ret == 0) || (oldY <= (j << 11)))
+						// at or above the tile's top, in world coordinates like oldY.
+						if ((ret == 0) || (oldY <= (j << 11) + posY))
 						{
 							return false; //It's a wall
 						}

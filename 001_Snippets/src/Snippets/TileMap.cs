@@ -325,6 +325,9 @@ namespace Snippets
 			
 			TileBmpSubtileInfo tbsi = bmpList[nBmp].buscaBlocContinent(tileX * 8, tileY * 8);
 
+			// Outside any subtile the border takes the neighbours.
+			conversionTableX[0] = conversionTableY[0] = -1;
+			conversionTableX[9] = conversionTableY[9] = 8;
 			if (tbsi != null)
 			{
 				//Si estem en el borde del continent:

@@ -273,7 +273,7 @@ namespace Snippets
 		{
 			byte[] bytes = System.Text.Encoding.UTF8.GetBytes (str);
 			int sum = 0;
-			for (var i = 0; i < str.Length; i++) 
+			for (var i = 0; i < bytes.Length; i++) 
 			{
 				var curr = (int)bytes[i];
 				sum += curr << (i % 8);

@@ -1609,10 +1609,11 @@ namespace TordeNo
         /// <summary>
         /// The argument is the launch result: -1 means not launched, odd means a horizontal launch.
         /// Tube entries are tried right/left while walking or flying sideways, down from above, and
-        /// up out of a tube below.
+        /// up out of a tube below. True when the creature entered one.
         /// </summary>
         bool checkTransportadorRates(int acabatDeDisparar)
         {
+            int entered = 0;
             List<TileListItem> tileList = new List<TileListItem>();
             // mirar tubos horizontals
             if (acabatDeDisparar == -1 || (acabatDeDisparar & 1) == 1)
@@ -1622,12 +1623,12 @@ namespace TordeNo
                     if (dir > 0)
                     {
                         tileList = g.map.getTileList(x + width / 2, y - height, 512, height, false);
-                        transportadorHelper(tileList, 1);
+                        entered |= transportadorHelper(tileList, 1);
                     }
                     else if (dir < 0)
                     {                        
                         tileList = g.map.getTileList(x - width / 2 - 256-1, y - height, 256, height, false);
-                        transportadorHelper(tileList, 3);
+                        entered |= transportadorHelper(tileList, 3);
                     }
                 }
             }
@@ -1638,17 +1639,17 @@ namespace TordeNo
                 if( lastVerticalEndTransporterUsed < g.currentLevelMilis-200)
                 {
                     tileList = g.map.getTileList(x-16, y, 32, 256, false);
-                    transportadorHelper(tileList, 2);
+                    entered |= transportadorHelper(tileList, 2);
                 }
             }
 
             // mirar tube0 rat sortida
             tileList = g.map.getTileList(x - 16, y - height-256, 32, 256, false);
-            transportadorHelper(tileList, 0);
+            entered |= transportadorHelper(tileList, 0);
 
             
 
-            return false;
+            return entered != 0;
         }
 
 

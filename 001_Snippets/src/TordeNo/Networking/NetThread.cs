@@ -237,7 +237,8 @@ namespace TordeNo.Networking
 						MemoryStream ms = new MemoryStream();
 						resp.Content.ReadAsStream(token).CopyTo(ms);
 						string file = m.path.Split('?')[0];
-						FileIO.writeLocalFile(file.Substring(file.LastIndexOf('/') + 1), ms);
+						if (!FileIO.writeLocalFile(file.Substring(file.LastIndexOf('/') + 1), ms))
+							return false;
 					}
 					return true;
 				}
