@@ -182,12 +182,14 @@ public class MenuTests
 		Assert.True(g.cfg.noAdvertsPurchased);
 		Assert.Equal(bought + 10, g.cfg.boughtHints);
 
+		// The purchases are cleared before the settings, so no late refresh applies them again.
 		BillingService.clearPaid();
+		g.inAppManager.refreshPurchasedItems();
+		GameDriver.waitFor(() => !g.inAppManager.isPurchased(GTools.PRODUCT_NO_ADS));
 		g.cfg.noAdvertsPurchased = false;
 		g.cfg.boughtHints = bought;
 		g.cfg.llistaComprats.Clear();
 		g.inAppManager.setComprats(g.cfg.llistaComprats);
-		g.inAppManager.refreshPurchasedItems();
 	}
 
 	[Fact]
