@@ -114,12 +114,13 @@ public class NetworkingTests : IDisposable
 		address.SetValue(g.mivenorTracker, $"http://127.0.0.1:{port}/log.php");
 		// A run of '~' gives "fn5+" in base64 at any offset.
 		g.mivenorTracker.track("loading failed ~~~~~~ ???");
-		var request = listener.GetContextAsync();
-		bool arrived = request.Wait(5000);
+		IAsyncResult request = listener.BeginGetContext(null, null);
+		bool arrived = request.AsyncWaitHandle.WaitOne(5000);
 		address.SetValue(g.mivenorTracker, old);
 		Assert.True(arrived);
-		string data = request.Result.Request.QueryString["data"];
-		request.Result.Response.Close();
+		HttpListenerContext context = listener.EndGetContext(request);
+		string data = context.Request.QueryString["data"];
+		context.Response.Close();
 		listener.Stop();
 		Assert.EndsWith("\nloading failed ~~~~~~ ???", Encoding.UTF8.GetString(Convert.FromBase64String(data)));
 	}
