@@ -437,7 +437,7 @@ namespace Snippets
 					continue;
 				}
 				var index = letter - 32;
-				if ((index < 0) || (index >= this.charList.Count()))
+				if (index >= this.charList.Count())
 				{
 					widthSum += fixedFontSize;
 					continue;
