@@ -179,14 +179,14 @@ using Android.Content;
             float zoom = v0 * g.zoom;
             TileLayer pLayer = g.map.layerList[nLayer];
 
-            Vector2 topRightPos = screenToGameForLayer(new Vector2(0, 0), nLayer);
-            Vector2 bottomLeftPos = screenToGameForLayer(new Vector2(g.gameWidth, g.gameHeight), nLayer);
+            Vector2 topLeftPos = screenToGameForLayer(new Vector2(0, 0), nLayer);
+            Vector2 bottomRightPos = screenToGameForLayer(new Vector2(g.gameWidth, g.gameHeight), nLayer);
             // View bounds are in 8-pixel tile units; the max values are bumped by one so a partly
             // visible edge tile is kept.
-            int viewMinX = (int)(topRightPos.X / sTile);
-            int viewMinY = (int)(topRightPos.Y / sTile);
-            int viewMaxX = (int)(bottomLeftPos.X / sTile);
-            int viewMaxY = (int)(bottomLeftPos.Y / sTile);
+            int viewMinX = (int)(topLeftPos.X / sTile);
+            int viewMinY = (int)(topLeftPos.Y / sTile);
+            int viewMaxX = (int)(bottomRightPos.X / sTile);
+            int viewMaxY = (int)(bottomRightPos.Y / sTile);
 
             viewMaxX++;
             viewMaxY++;
@@ -246,12 +246,12 @@ using Android.Content;
 
             int counter = 0;
             TileLayer pLayer = g.map.layerList[nLayer];
-            Vector2 topRightPos = screenToGameForLayer(new Vector2(0, 0), nLayer);
-            Vector2 bottomLeftPos = screenToGameForLayer(new Vector2(g.gameWidth, g.gameHeight), nLayer);
-            int viewMinX = (int)(topRightPos.X / sTile);
-            int viewMinY = (int)(topRightPos.Y / sTile);
-            int viewMaxX = (int)(bottomLeftPos.X / sTile);
-            int viewMaxY = (int)(bottomLeftPos.Y / sTile);
+            Vector2 topLeftPos = screenToGameForLayer(new Vector2(0, 0), nLayer);
+            Vector2 bottomRightPos = screenToGameForLayer(new Vector2(g.gameWidth, g.gameHeight), nLayer);
+            int viewMinX = (int)(topLeftPos.X / sTile);
+            int viewMinY = (int)(topLeftPos.Y / sTile);
+            int viewMaxX = (int)(bottomRightPos.X / sTile);
+            int viewMaxY = (int)(bottomRightPos.Y / sTile);
 
             viewMaxX++; viewMaxY++;
 
@@ -331,14 +331,14 @@ using Android.Content;
             // right/bottom nor the left/top edge shows past the map.
             int lastId = g.map.layerList.Count() - 1;
             TileLayer pLayer = g.map.layerList[lastId];
-            Vector2 bottomLeftPos = gameToScreen(new Vector2(pLayer.sizeX*8, pLayer.sizeY*8), false);
-            if (bottomLeftPos.X < g.gameWidth)
+            Vector2 bottomRightPos = gameToScreen(new Vector2(pLayer.sizeX*8, pLayer.sizeY*8), false);
+            if (bottomRightPos.X < g.gameWidth)
             {
-                g.cameraPos.X -= (g.gameWidth - bottomLeftPos.X)/g.zoom;
+                g.cameraPos.X -= (g.gameWidth - bottomRightPos.X)/g.zoom;
             }
-            if (bottomLeftPos.Y < g.gameHeight)
+            if (bottomRightPos.Y < g.gameHeight)
             {
-                g.cameraPos.Y -= (g.gameHeight - bottomLeftPos.Y) / g.zoom;
+                g.cameraPos.Y -= (g.gameHeight - bottomRightPos.Y) / g.zoom;
             }
 
             int rAdv = 0;
@@ -347,16 +347,16 @@ using Android.Content;
                 rAdv = 80;
             }
 
-            Vector2 topRightPos = gameToScreen(new Vector2(0, 0), false);
-            if (topRightPos.X > 0)
+            Vector2 topLeftPos = gameToScreen(new Vector2(0, 0), false);
+            if (topLeftPos.X > 0)
             {
-                g.cameraPos.X += (topRightPos.X) / g.zoom;
+                g.cameraPos.X += (topLeftPos.X) / g.zoom;
             }
 
             // With adverts the top limit is the 80-pixel banner, not zero.
-            if (topRightPos.Y > rAdv)
+            if (topLeftPos.Y > rAdv)
             {
-                g.cameraPos.Y += (topRightPos.Y - rAdv) / g.zoom;
+                g.cameraPos.Y += (topLeftPos.Y - rAdv) / g.zoom;
             }
 
             //screen shake
