@@ -175,8 +175,8 @@ using Android.Content;
             if (optimizedLayer == null) return;
             if (optimizedLayer.layersPerBmp == null) return;
 
-            float v0 = (float)g.screenWidth / (float)g.gameWidth;
-            float zoom = v0 * g.zoom;
+            float screenScale = (float)g.screenWidth / (float)g.gameWidth;
+            float zoom = screenScale * g.zoom;
             TileLayer pLayer = g.map.layerList[nLayer];
 
             Vector2 topLeftPos = screenToGameForLayer(new Vector2(0, 0), nLayer);
@@ -539,8 +539,8 @@ using Android.Content;
             x += 20; y += 20;
             int nSprt = g.krusty.maleta.getSprite();
 
-              int start_x, start_y, w, h;
-              gt.getSpriteMetrics(gt.getObjectsMSP(), nSprt, out start_x, out start_y, out w, out h);
+              int start_x, start_y, end_x, end_y;
+              gt.getSpriteMetrics(gt.getObjectsMSP(), nSprt, out start_x, out start_y, out end_x, out end_y);
               // The sprite origin is taken off so the held object's top-left lands at the button
               // offset.
               g.mspMan.render(g.guiSpriteBatch, gt.getObjectsMSP(), nSprt, x - start_x, y - start_y, 0, false, 255, 3.0f);
