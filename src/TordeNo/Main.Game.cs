@@ -17,8 +17,8 @@ using Android.Content;
     {
       private BasicEffect renderEffect;
       private int totalRenderedLayers;
-      private int _x;
-      private int _y;
+      private int _fadeX;
+      private int _fadeY;
  
         private void renderSprites(){
             Tutorial.draw(g.tordeNoTime);
@@ -735,7 +735,7 @@ using Android.Content;
             if (g.fadeout > 0)
             {
                 // The fade rectangle covers a fixed 728x480 area from the stored origin.
-                Rectangle dstRect = new Rectangle(_x, _y, _w, _h);
+                Rectangle dstRect = new Rectangle(_fadeX, _fadeY, _fadeW, _fadeH);
                 RectangleDrawer.draw(g.guiSpriteBatch,
                     dstRect,
                     new Color(0, 0, 0, (int)g.fadeout), -1);
@@ -755,7 +755,7 @@ using Android.Content;
 
         }
 
-        private int _w = 728;
-        private int _h = 480;
+        private int _fadeW = 728;
+        private int _fadeH = 480;
     }
 }
