@@ -217,22 +217,22 @@ using Android.Content;
             lookAt.X -= g.screenWidth / 2 / (zoom);
             lookAt.Y += g.screenHeight / 2 / (zoom);
             renderEffect.View = Matrix.CreateTranslation(lookAt);
-            foreach (List<LayerBatch> op in optimizedLayer.layersPerBmp){
+            foreach (List<LayerBatch> batches in optimizedLayer.layersPerBmp){
                 // The texture is taken from the first batch, so every batch in one list is
                 // expected to share it; empty lists are skipped.
-                if (op.Count() < 1) continue;
-                renderEffect.Texture = op[0].tex;
+                if (batches.Count() < 1) continue;
+                renderEffect.Texture = batches[0].tex;
                 // The pass is applied once per texture group, after setting the texture and before
                 // any draw in that group.
                 renderEffect.CurrentTechnique.Passes[0].Apply();
-                foreach (LayerBatch op1 in op){
-                    if (viewMinX > op1.x + op1.w) continue;
-                    if (viewMinY > op1.y + op1.h) continue;
-                    if (viewMaxX < op1.x) continue;
-                    if (viewMaxY < op1.y) continue;
-                    g.GraphicsDevice.SetVertexBuffer(op1.vertexBuffer);
+                foreach (LayerBatch batch in batches){
+                    if (viewMinX > batch.x + batch.w) continue;
+                    if (viewMinY > batch.y + batch.h) continue;
+                    if (viewMaxX < batch.x) continue;
+                    if (viewMaxY < batch.y) continue;
+                    g.GraphicsDevice.SetVertexBuffer(batch.vertexBuffer);
                     // The vertex count is split into triangles of three vertices each.
-                    g.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleList, 0, op1.vertexBuffer.VertexCount / 3);
+                    g.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleList, 0, batch.vertexBuffer.VertexCount / 3);
                     totalRenderedLayers++;
                 }
             }
