@@ -175,7 +175,7 @@ using Android.Content;
             if (optimizedLayer == null) return;
             if (optimizedLayer.layersPerBmp == null) return;
 
-            float screenScale = (float)g.screenWidth / (float)g.gameWidth;
+            float screenScale = (float)g.screenWidth / g.gameWidth;
             float zoom = screenScale * g.zoom;
             TileLayer pLayer = g.map.layerList[nLayer];
 
@@ -379,7 +379,7 @@ using Android.Content;
             if (g.currentLevelMilis < 1000 && !ReplayHelper.isReplayModeActive() && g.currentLevel != 1 && g.currentLevel != 6)
             {
                 g.defaultFont.setScale(2f, 2f);
-                g.defaultFont.print(g.guiSpriteBatch, (int)g.guiWidth >> 1, (int)g.guiHeight / 2 - 110, string.Format("LEVEL {0}-{1}",g.currentWorld+1, g.currentSubLevel+1), PrintFlags.Center | PrintFlags.Middle);
+                g.defaultFont.print(g.guiSpriteBatch, g.guiWidth >> 1, g.guiHeight / 2 - 110, string.Format("LEVEL {0}-{1}",g.currentWorld+1, g.currentSubLevel+1), PrintFlags.Center | PrintFlags.Middle);
             }
 
             ReplayHelper.isReplayModeActive();
