@@ -176,15 +176,15 @@ namespace TordeNo
 			}
 			
 			buscaInfoGenericWall( out g.infoTuberiaBmp, out g.infoTuberiaIndex,
-			                    10, "wall" );
+			                    (int)TileProp.RAT_PASSAGE_UP_LEFT, "wall" );
 			buscaInfoGenericWall( out g.infoLauncherBmp, out g.infoLauncherIndex,
-			                    4, "wall" );
+			                    (int)TileProp.LAUNCH_UP, "wall" );
 			// Both door searches write to infoDoorBmp, so it holds the bitmap from the switch
 			// search, or -1 if that search failed.
 			buscaInfoGenericWall( out g.infoDoorBmp, out g.infoDoorGeneratorIndex,
-			                     16, "decor" );
+			                     (int)TileProp.DOOR_GENERATOR, "decor" );
 			buscaInfoGenericWall( out g.infoDoorBmp, out g.infoDoorSwitchIndex,
-			                     17, "decor" );
+			                     (int)TileProp.DOOR_SWITCH, "decor" );
 			
 		}
 		
