@@ -250,7 +250,7 @@ namespace TordeNo
 			// example, 60 gives 60*256/60 = 256, which is one pixel a frame. A value that is zero,
 			// negative or not a number uses defval.
 			val *= 256.0f;
-			val /= 60.0f;
+			val /= g.FRAMERATE;
 			return (int)val;
 		}
 		
