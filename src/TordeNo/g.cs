@@ -158,7 +158,7 @@ namespace TordeNo
 			    -99,
 				(int) PlatformInfo.getPlatform(),
 				gameID,
-				1.ToString(),
+				XNAMain.gameVersion.ToString(),
 				PreInitialization.isAppExiting );
 		public static GoogleTracker googleTracker =
 			new GoogleTracker(
