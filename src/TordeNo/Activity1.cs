@@ -43,9 +43,7 @@ namespace TordeNo
 
 		private AdView createAdmobAd(Activity activity, string appID)
 		{
-			AdView adView;
-			adView = new AdView(activity, AdSize.Banner, appID);
-			return adView;
+			return new AdView(activity, AdSize.Banner, appID);
 		}
 
 		/// <summary>
