@@ -16,10 +16,10 @@ namespace TordeNo
 	/// </summary>
 	public class XNAMain : Microsoft.Xna.Framework.Game
 	{
+		public const int gameVersion = 1;
 		/// <summary>
 		/// Tray widths are in pixels for portrait and landscape.
 		/// </summary>
-		public const int gameVersion = 1;
 		const int cSystemTrayWidthPortrait = 32;
 		const int cSystemTrayWidthLandscape = 72;
 		public static XNAMain XNAMainInstance;
