@@ -100,8 +100,8 @@ namespace TordeNo
 						{
 							int tiIndex = td.index & 255;
 							int tjIndex = (td.index >> 8) & 255;
-							Texture2D bmpTile1 = map.bmpList[td.bmpID].tex;
-							if (bmpTile1 == null)
+							Texture2D bmpTexture = map.bmpList[td.bmpID].tex;
+							if (bmpTexture == null)
 							{
 								// A bitmap without a texture turns the tile into an empty one
 								// (255).
@@ -111,11 +111,11 @@ namespace TordeNo
 							}
 							// For example, a 64-pixel-wide texture has columns 0 to 7, so column 8
 							// marks the tile empty.
-							if ((tiIndex >= bmpTile1.Width / 8) || (tiIndex <0))
+							if ((tiIndex >= bmpTexture.Width / 8) || (tiIndex <0))
 							{
 								td.bmpID = 255;
 							}
-							else if ((tjIndex >= bmpTile1.Height / 8) || (tjIndex < 0))
+							else if ((tjIndex >= bmpTexture.Height / 8) || (tjIndex < 0))
 							{
 								td.bmpID = 255;
 							}
