@@ -293,13 +293,13 @@ using Android.Content;
                         // bmpID 255 marks an empty cell.
                         if (tileData.bmpID != 255)
                         {        
-                            Texture2D t1 = g.map.bmpList[tileData.bmpID].tex;
+                            Texture2D bmpTexture = g.map.bmpList[tileData.bmpID].tex;
                             // Tiles sit on a 256-per-row grid of 10-pixel cells with a 1-pixel
                             // border, so index 257 reads the 8x8 area at (11,11).
                             x = tileData.index % 256;
                             y = tileData.index / 256;
                             
-                            g.gameSpriteBatch.Draw(t1, new Microsoft.Xna.Framework.Rectangle(pontx, ponty + 1, sTile, sTile), new Microsoft.Xna.Framework.Rectangle(x*10 + 1, y*10+1, 8, 8), Color.White);
+                            g.gameSpriteBatch.Draw(bmpTexture, new Microsoft.Xna.Framework.Rectangle(pontx, ponty + 1, sTile, sTile), new Microsoft.Xna.Framework.Rectangle(x*10 + 1, y*10+1, 8, 8), Color.White);
                             counter++;
                         }
                     }
