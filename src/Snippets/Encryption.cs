@@ -47,7 +47,7 @@ namespace Snippets
 			return key.getCurrentBit ();
 			}
 
-		void decryptToString (byte[] data, byte[] _key, int firstBit)
+		void dorrarenDecrypt (byte[] data, byte[] _key, int firstBit)
 		{
 			int j;
 			int i;
@@ -123,16 +123,16 @@ namespace Snippets
 				_maskedPassword += maskedPassword.Substring (maskedPassword.Length - 1 - i, 1);
 			}
 
-			byte[] sha1 = MD5Core.GetHash (Encoding.UTF8.GetBytes (_maskedPassword));
+			byte[] keyHash = MD5Core.GetHash (Encoding.UTF8.GetBytes (_maskedPassword));
 
-			byte[] sha1MessageData;
-			sha1MessageData = MD5Core.GetHash (data);
+			byte[] dataHash;
+			dataHash = MD5Core.GetHash (data);
 			int actualBit;
-			actualBit = dorrarenEncrypt (data, sha1);
+			actualBit = dorrarenEncrypt (data, keyHash);
 
-			byte[] finalData = new byte[data.Length + sha1MessageData.Length + 4];
-			sha1MessageData.CopyTo (finalData, 4);
-			data.CopyTo (finalData, 4 + sha1MessageData.Length);
+			byte[] finalData = new byte[data.Length + dataHash.Length + 4];
+			dataHash.CopyTo (finalData, 4);
+			data.CopyTo (finalData, 4 + dataHash.Length);
 			finalData [0] = (byte)((actualBit & 0xFF));
 			finalData [1] = (byte)(((actualBit >> 8) & 0xFF));
 			finalData [2] = (byte)(((actualBit >> 16) & 0xFF));
@@ -171,20 +171,20 @@ namespace Snippets
 					_maskedPassword += maskedPassword.Substring (maskedPassword.Length - 1 - i, 1);
 				}
 
-				byte[] sha1 = MD5Core.GetHash (Encoding.UTF8.GetBytes (_maskedPassword));
+				byte[] keyHash = MD5Core.GetHash (Encoding.UTF8.GetBytes (_maskedPassword));
 				startingBit = encryptedData [0] + (encryptedData [1] * 256) + (encryptedData [2] * 256 * 256) + (encryptedData [3] * 256 * 256 * 256);
 				byte[] realData = new byte[encryptedData.Length - 16 - 4];
 				for (int i = 0; i < realData.Length; i++)
 					realData [i] = encryptedData [i + 20];
 
-				this.decryptToString (realData, sha1, startingBit);
+				this.dorrarenDecrypt (realData, keyHash, startingBit);
 
-				byte[] sha1MessageData;
-				sha1MessageData = MD5Core.GetHash (realData);
+				byte[] dataHash;
+				dataHash = MD5Core.GetHash (realData);
 				int n;
 				for (n = 0; n < 16; n++)
 				{
-					if(sha1MessageData [n] != encryptedData [n+4])
+					if(dataHash [n] != encryptedData [n+4])
 						break;
 				}
 				if (n != 16)
