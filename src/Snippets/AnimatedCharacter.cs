@@ -29,9 +29,9 @@ namespace Snippets
       public bool setAnimation(string filename)
       {
           animation = new Animation2D();
-          bool errFound = animation.loadSpriteData(filename);
+          bool loaded = animation.loadSpriteData(filename);
           setSeq(0);
-          return errFound;
+          return loaded;
       }
       public void setSeq(int _nSeq)
       {

@@ -61,12 +61,12 @@ namespace Snippets
 		{
 			try
 			{
-				using (FileStream fs1 = new FileStream(fn, FileMode.Open, FileAccess.Read))
+				using (FileStream fs = new FileStream(fn, FileMode.Open, FileAccess.Read))
 				{	
-					long smallSize = fs1.Length;
+					long fileSize = fs.Length;
                     // The file is read in one call; files over int range would not fit the cast.
-                    byte[] data = new byte[smallSize];
-                    fs1.Read(data, 0, (int)smallSize);
+                    byte[] data = new byte[fileSize];
+                    fs.Read(data, 0, (int)fileSize);
 					
                     var res = new MemoryStream(data);
                     return res;
@@ -147,8 +147,8 @@ namespace Snippets
 				// old file whole; false tells the caller that nothing was saved.
 				using (var stream = new FileStream(fn + ".tmp", FileMode.Create, FileAccess.Write)) 
 				{
-		    		byte[] array = ms.ToArray();
-		    		stream.Write(array, 0, (int)ms.Length);
+		    		byte[] data = ms.ToArray();
+		    		stream.Write(data, 0, (int)ms.Length);
 		   		    stream.Close();
 				}
 				File.Move(fn + ".tmp", fn, true);
