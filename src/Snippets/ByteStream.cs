@@ -86,8 +86,7 @@ namespace Snippets
 			int nbytes = this.readU16();
 			byte[] byteData = new byte[nbytes];
 			this.Read(byteData, 0, nbytes);
-			string str = Encoding.UTF8.GetString(byteData,0, nbytes);
-			return str;
+			return Encoding.UTF8.GetString(byteData,0, nbytes);
 		}
 		public string readASCIIChar()
 		{

@@ -68,8 +68,7 @@ namespace Snippets
                     byte[] data = new byte[fileSize];
                     fs.Read(data, 0, (int)fileSize);
 					
-                    var res = new MemoryStream(data);
-                    return res;
+                    return new MemoryStream(data);
 				}
 			}
 	    	catch
@@ -95,8 +94,7 @@ namespace Snippets
 	    	// Relative names resolve under the app's personal folder, so a name can include
 	    	// subfolders with either slash.
 	    	string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-	    	string filename = System.IO.Path.Combine(path, fn);
-	    	return filename;
+	    	return System.IO.Path.Combine(path, fn);
 	    }
 
 	    static public MemoryStream readLocalFile(string fn)

@@ -96,7 +96,7 @@ namespace Snippets
 			}
 
 			if (headerData [0] == '/') {
-				string str = readString (-1);
+				readString (-1);
 				int n;
 				return readHeader (out key, out n);
 			} else if (headerData [0] != '{')
@@ -213,9 +213,7 @@ namespace Snippets
 		/// <returns>The integer value.</returns>
 		public int readInteger ()
 		{
-			string val = readString ();
-			int i = cpp.atoi (val, 0);
-			return i;
+			return cpp.atoi (readString (), 0);
 		}
 
 		/// <summary>
@@ -235,10 +233,7 @@ namespace Snippets
 		/// <returns>The float value.</returns>
 		public float readFloat ()
 		{
-			string val = readString ();
-			float a =  cpp.atof (val, 0.0f);
-
-			return a;
+			return cpp.atof (readString (), 0.0f);
 			}
 
 		/// <summary>

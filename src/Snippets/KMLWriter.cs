@@ -66,9 +66,7 @@ namespace Snippets
 			for (int a=0;a<tabLevel;a++)
 				output.WriteByte((byte)'\t');
 			
-			string s = string.Format("{{{0}}}{1}\r\n",key,value);
-			
-			byte[] data = System.Text.Encoding.UTF8.GetBytes(s);
+			byte[] data = System.Text.Encoding.UTF8.GetBytes(string.Format("{{{0}}}{1}\r\n",key,value));
 			output.Write(data,0,data.Count());
 			
 			return true;

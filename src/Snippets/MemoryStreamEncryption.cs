@@ -11,9 +11,7 @@ namespace Snippets
 				Encryption crypt = new Encryption ();
 				byte[] encData = crypt.encryptToArray (ms.ToArray (), key);
 
-				var result = new MemoryStream (encData);
-
-				return (result);
+				return new MemoryStream (encData);
 
 			} catch {
 				return null;
@@ -29,8 +27,7 @@ namespace Snippets
 				byte[] decData = crypt.decryptToArray (ms.ToArray (), key, out success);
 				if (!success)
 					return null;
-				var result = new MemoryStream (decData);
-				return (result);
+				return new MemoryStream (decData);
 				} catch {
 				return null;
 			}

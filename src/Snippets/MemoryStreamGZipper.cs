@@ -26,9 +26,7 @@ namespace Snippets
 					gzip.Write(data, 0, data.Length); Tools.int3();
 				}
 
-				byte[] dataCompressed = result.ToArray();
-
-				return new MemoryStream(dataCompressed);
+				return new MemoryStream(result.ToArray());
 			}
 			catch (Exception e)
 			{
