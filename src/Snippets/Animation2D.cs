@@ -114,8 +114,7 @@ namespace Snippets
 					ss.tx = cpp.atoi(tokens[4]);
 					ss.ty = cpp.atoi(tokens[5]);
 					ss.flipInfo = cpp.atoi(tokens[6]);
-					int texIndex = cpp.atoi(tokens[7]);
-					ss.texIndex = texIndex;
+					ss.texIndex = cpp.atoi(tokens[7]);
 					currSprite.subspriteList.Add(ss);
 				}
 				else

@@ -106,8 +106,7 @@ namespace Snippets
 		public static int randBetween(int v1, int v2)
 			{
 			float rand = fRand ();
-			int res = (int)(v1 + (v2 - v1) * rand);
-			return res;
+			return (int)(v1 + (v2 - v1) * rand);
 			}
 
 		/// <summary>

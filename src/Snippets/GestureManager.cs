@@ -45,13 +45,11 @@ namespace Snippets
 
         static public F2 screenPositionToGUI(F2 screenPos)
         {
-            F2 Pos;
             // Offset first, then scale: with start (100,50) and zoom 0.5, screen (300,250) maps to
             // GUI (100,100).
-            Pos = new F2(
+            return new F2(
                 (-guiTransformPosition.X + screenPos.X) * guiTransformZoom.X,
                 (-guiTransformPosition.Y + screenPos.Y) * guiTransformZoom.Y);
-            return Pos;
         }
 
         static public R2 screenRectToGUI(R2 rect)

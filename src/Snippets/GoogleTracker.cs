@@ -74,14 +74,12 @@ namespace Snippets
 
         private void trackPage(string pageName)
         {
-            string address;
             // With no user set, nothing is sent and lastComms is not updated, so requiresKeepAlive
             // keeps returning true.
             if (userID == -1)
                 return;
-            address = webServiceAddress;
 
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(address);
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(webServiceAddress);
             httpWebRequest.Method = "POST";
             httpWebRequest.BeginGetRequestStream(delegate(IAsyncResult ar)
             {
@@ -144,12 +142,10 @@ namespace Snippets
         /// </summary>
         public void trackEvent(string category, string action)
         {
-            string address;
             if (userID == -1)
                 return;
-            address = webServiceAddress;
 
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(address);
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(webServiceAddress);
             httpWebRequest.Method = "POST";
             httpWebRequest.BeginGetRequestStream(delegate(IAsyncResult ar)
             {
@@ -205,11 +201,9 @@ namespace Snippets
         /// </summary>
         public void trackStart()
         {
-            string address;
             if (userID == -1)
                 return;
-            address = webServiceAddress;
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(address);
+            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(webServiceAddress);
             httpWebRequest.Method = "POST";
             httpWebRequest.BeginGetRequestStream(delegate(IAsyncResult ar)
             {

@@ -59,9 +59,7 @@ namespace Snippets
 
 		public static string getPhoneModel()
 		{
-			string s;
-			s = Android.OS.Build.Model;
-			return s;
+			return Android.OS.Build.Model;
 		}
 	}
 }

@@ -70,9 +70,7 @@ public	static DateTime getServerTime() {
 		
 		// Based on the device clock, so changing that clock shifts the result.
 		TimeSpan diff = DateTime.Now.Subtract(phoneRelativeStartTime);
-		DateTime ret = serverStartTime.Add(diff);
-		
-		return ret;
+		return serverStartTime.Add(diff);
 	}
 	
 	/// @brief Returns server timestamp formatted as SQL string (yyyy/mm/dd hh:mm:ss)
@@ -86,9 +84,7 @@ public	static string getServerTimeAsSQLString() {
 			ret = DateTime.Now;
 				
 		// Zero-padded, slash-separated and 24-hour, unlike the dash form parsed from the server.
-		String resultText = String.Format("{0:0000}/{1:00}/{2:00} {3:00}:{4:00}:{5:00}",ret.Year,ret.Month,ret.Day,ret.Hour,ret.Minute,ret.Second);
-	
-		return resultText;
+		return String.Format("{0:0000}/{1:00}/{2:00} {3:00}:{4:00}:{5:00}",ret.Year,ret.Month,ret.Day,ret.Hour,ret.Minute,ret.Second);
 	}
 }
 }
