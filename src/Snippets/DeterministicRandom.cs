@@ -10,11 +10,11 @@ namespace Snippets
 		
 		public uint getUInt() { // Deterministic random
 			uint i = randSeed;
-			i = i ^ (uint) 61 ^ (i >> 16);
+			i = i ^ 61 ^ (i >> 16);
 			i = i + (i << 3);
 
 			i = i ^ (i >> 4);
-			i = i * (uint) 668265261;
+			i = i * 668265261;
 
 			i = i ^ (i >> 15);
 			randSeed = i;
@@ -28,8 +28,7 @@ namespace Snippets
 			// Keeps the low 24 bits and divides by 2^24, so the result lies in [0, 1). For
 			// example, 0x800000 gives 0.5.
 			uint ru = this.getUInt() & 0x00FFFFFF;
-			float f = (float) ru / (float) (0x00FFFFFF + 1);
-			return f;
+			return (float) ru / (0x00FFFFFF + 1);
 		}
 		public float getFloatBetween(float f1, float f2) {
 			return f1 + (f2-f1) * this.getFloat();
