@@ -92,12 +92,12 @@ namespace Snippets
 			// raw bytes that may contain line breaks.
 			string text = '{' + string.Format("{0},{1}}}",key,data.Count());
 			
-			byte[] bdata = System.Text.Encoding.UTF8.GetBytes(text);
-			output.Write(bdata,0,bdata.Count());
+			byte[] headerBytes = System.Text.Encoding.UTF8.GetBytes(text);
+			output.Write(headerBytes,0,headerBytes.Count());
 			output.Write(data,0,data.Count());
 			text = string.Format("\r\n");
-			byte[] bdata2 = System.Text.Encoding.UTF8.GetBytes(text);
-			output.Write(bdata2,0,bdata2.Count());
+			byte[] lineEndBytes = System.Text.Encoding.UTF8.GetBytes(text);
+			output.Write(lineEndBytes,0,lineEndBytes.Count());
 			
 			return true;
 		}
