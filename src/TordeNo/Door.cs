@@ -261,7 +261,7 @@ namespace TordeNo
 						uint property;
 						Snippets.TileData td;
 						
-						property = mainTileLayer.getTileProperty(x, y, 16);
+						property = mainTileLayer.getTileProperty(x, y, (int)TileProp.DOOR_GENERATOR);
 						if (property != 0) {
 							td = mainTileLayer.getTileAt(x, y);
 							int index = ((td.index >> 8) - idxY) / 2;
@@ -280,7 +280,7 @@ namespace TordeNo
 									// Scans downward in 2-tile steps for the end tile (offset 0).
 									// Reaching the layer edge means no door is created.
 									for (finDePuertaY = y + 2; finDePuertaY < mainTileLayer.sizeY; finDePuertaY += 2) {
-										property = mainTileLayer.getTileProperty(x, finDePuertaY, 16);
+										property = mainTileLayer.getTileProperty(x, finDePuertaY, (int)TileProp.DOOR_GENERATOR);
 										if (property != 0) {
 											td = mainTileLayer.getTileAt(x, finDePuertaY);
 											mIndex = ((td.index >> 8) - idxY) / 2;
@@ -319,7 +319,7 @@ namespace TordeNo
 									// Scans rightward for the end tile (offset 2), with the same
 									// edge rule as the downward scan.
 									for (finDePuertaY = x + 2; finDePuertaY < mainTileLayer.sizeX; finDePuertaY += 2) {
-										property = mainTileLayer.getTileProperty(finDePuertaY, y, 16);
+										property = mainTileLayer.getTileProperty(finDePuertaY, y, (int)TileProp.DOOR_GENERATOR);
 										if (property != 0) {
 											td = mainTileLayer.getTileAt(finDePuertaY, y);
 											mIndex = ((td.index >> 8) - idxY) / 2;

@@ -45,7 +45,7 @@ namespace TordeNo
 						for (x = 0; x < mainTileLayer.sizeX; x += 1) {
 							uint property;
 							
-							property = mainTileLayer.getTileProperty(x, y, 17);
+							property = mainTileLayer.getTileProperty(x, y, (int)TileProp.DOOR_SWITCH);
 							if (property != 0) {
 								Snippets.TileData td = mainTileLayer.getTileAt(x, y);
 								int difX = (td.index & 0xFF) - idxX;
