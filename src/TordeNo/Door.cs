@@ -69,7 +69,7 @@ namespace TordeNo
 			x2 = rect.X + rect.Width;
 			y2 = rect.Y + rect.Height;
 
-			float zoomDif = (float)g.screenWidth / (float)g.gameWidth;
+			float zoomDif = (float)g.screenWidth / g.gameWidth;
 
 			if (x < 0) {
 				x = 0;

@@ -130,7 +130,7 @@ namespace TordeNo
 							
 							// This is the Manhattan distance in tiles. Shifting right by 11 turns
 							// world units into tile units.
-							int d = Math.Abs(((int)g.krusty.x>>11)-tileListItem.posX) + Math.Abs(((int)g.krusty.y>>11)-tileListItem.posY);
+							int d = Math.Abs((g.krusty.x>>11)-tileListItem.posX) + Math.Abs((g.krusty.y>>11)-tileListItem.posY);
 							if(d < minDist) {minDist = d;}
 						}
 						
@@ -147,7 +147,7 @@ namespace TordeNo
 									// The bomb is taken out of the object list before it explodes,
 									// so later rings cannot trigger it a second time.
 									g.gameObjectList.Remove(objectList[idx]);
-									addTileToExplosion((int)objectList[idx].x>>11, (int)objectList[idx].y>>11);
+									addTileToExplosion(objectList[idx].x>>11, objectList[idx].y>>11);
 									extraTilesExploded++;
 									g.nBombsExplodedThisLevel++;
 								}
