@@ -245,10 +245,9 @@ namespace TordeNo
 
 		static void scanLevelSpaceship()
 		{
-			int infoDoorGeneratorIndex = g.infoDoorGeneratorIndex;
 			// The tile index keeps the row in its high byte. Door tiles are found by their row
 			// offset from the generator row, in steps of two.
-			int idxY = infoDoorGeneratorIndex >> 8;
+			int idxY = g.infoDoorGeneratorIndex >> 8;
 
 			int x;
 			int y;

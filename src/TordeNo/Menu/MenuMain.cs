@@ -147,8 +147,7 @@ namespace TordeNo.Menu {
 
 			bool useRateUs = false;
 
-			var notIapsAndNotRated = g.cfg.sessions > 2 && g.cfg.minutesPlayed > 10 && !g.cfg.ratedUs;
-			if (notIapsAndNotRated) {
+			if (g.cfg.sessions > 2 && g.cfg.minutesPlayed > 10 && !g.cfg.ratedUs) {
 				useRateUs = true;
 			}
 			if (useRateUs) {

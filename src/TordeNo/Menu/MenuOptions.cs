@@ -159,8 +159,7 @@ namespace TordeNo.Menu {
             g.guiSpriteBatch.Draw(backButton, backRect, Color.White);
             InvisibleButton.place("back", g.guiSpriteBatch, backRect);
 
-            string creditsText = "CREDITS";
-            LongOptionsButton.drawButton("credits", creditsText, g.guiSpriteBatch, g.guiWidth - 120, 26);
+            LongOptionsButton.drawButton("credits", "CREDITS", g.guiSpriteBatch, g.guiWidth - 120, 26);
 
 
         }

@@ -98,7 +98,6 @@ namespace TordeNo.Menu {
                 InvisibleButton.place(key, g.guiSpriteBatch, backRect);
 
                 g.adiFont.setScale(.4f, .4f);
-                var spacing = g.adiFont.interletterSpace;
                 g.adiFont.print(g.guiSpriteBatch, pt.X + levelsButton.Width / 2, pt.Y + 15, text, PrintFlags.Centered|PrintFlags.LetterSpacing);
 
 
