@@ -55,7 +55,7 @@ namespace TordeNo.Menu {
 
 		private void renderOptions(TordeNoTime gameTime) {
 
-			bool tUnLocked;
+			bool locked;
 			int currentOption;
 			Texture2D levelsButton = g.ui.worldButton;
 			Rectangle backRect;
@@ -73,13 +73,13 @@ namespace TordeNo.Menu {
 				string key = string.Format("world{0}", currentOption);
 				string text = string.Format("{0}", currentOption + 1);
 
-				tUnLocked = false;
-				if (currentOption*8 > g.progress.beatenLevels) tUnLocked = true;
+				locked = false;
+				if (currentOption*8 > g.progress.beatenLevels) locked = true;
 
 				InvisibleButton.place(key, g.guiSpriteBatch, backRect);
 				g.adiFont.print(g.guiSpriteBatch, backRect.X+backRect.Width/2, backRect.Y+26, text, PrintFlags.Centered);
 
-				if (tUnLocked) {
+				if (locked) {
 					g.guiSpriteBatch.Draw(g.ui.levelLock, new Rectangle(pt.X + 24, pt.Y + 8, g.ui.levelLock.Width, g.ui.levelLock.Height), Color.White);
 				}
 			}

@@ -75,8 +75,8 @@ namespace TordeNo.Menu {
             for (int currentOption = 0; currentOption < 8; currentOption++) {
 
                 Color colorMask = Color.White;
-                bool tUnLocked = GTools.isLevelLocked(g.currentWorld, currentOption);
-                if (tUnLocked) {
+                bool locked = GTools.isLevelLocked(g.currentWorld, currentOption);
+                if (locked) {
                     colorMask = new Color(128, 128, 128);
                 }
 
@@ -101,7 +101,7 @@ namespace TordeNo.Menu {
                 g.adiFont.print(g.guiSpriteBatch, pt.X + levelsButton.Width / 2, pt.Y + 15, text, PrintFlags.Centered|PrintFlags.LetterSpacing);
 
 
-                if (tUnLocked) {
+                if (locked) {
                     g.guiSpriteBatch.Draw(g.ui.levelLock, new Rectangle(pt.X + 54, pt.Y + 32, g.ui.levelLock.Width, g.ui.levelLock.Height), Color.White);
                 }
 
