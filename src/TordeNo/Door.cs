@@ -314,29 +314,29 @@ namespace TordeNo
 							default:
 								{//derecha
 									Door doorA = new Door();
-									int finDePuertaY, mIndex;
+									int finDePuertaX, mIndex;
 									// Scans rightward for the end tile (offset 2), with the same
 									// edge rule as the downward scan.
-									for (finDePuertaY = x + 2; finDePuertaY < mainTileLayer.sizeX; finDePuertaY += 2) {
-										property = mainTileLayer.getTileProperty(finDePuertaY, y, (int)TileProp.DOOR_GENERATOR);
+									for (finDePuertaX = x + 2; finDePuertaX < mainTileLayer.sizeX; finDePuertaX += 2) {
+										property = mainTileLayer.getTileProperty(finDePuertaX, y, (int)TileProp.DOOR_GENERATOR);
 										if (property != 0) {
-											td = mainTileLayer.getTileAt(finDePuertaY, y);
+											td = mainTileLayer.getTileAt(finDePuertaX, y);
 											mIndex = ((td.index >> 8) - idxY) / 2;
 											if (mIndex == 2) {
 												break;
 											}
 										}
 									}
-									if (finDePuertaY != mainTileLayer.sizeX) {
+									if (finDePuertaX != mainTileLayer.sizeX) {
 										doorA.dir = 1;
 										doorA.x1 = x;
-										doorA.x2 = (finDePuertaY + 2);
+										doorA.x2 = (finDePuertaX + 2);
 
 										doorA.y1 = y;
 										doorA.y2 = y;
 
-										doorA.longitudPorta = ((finDePuertaY + 2 - x) << 8) * 16;
-										objectList = gt.getObjectListAt((x + 2) << 11, (y) << 11, (finDePuertaY) << 11, (y + 1) << 11);
+										doorA.longitudPorta = ((finDePuertaX + 2 - x) << 8) * 16;
+										objectList = gt.getObjectListAt((x + 2) << 11, (y) << 11, (finDePuertaX) << 11, (y + 1) << 11);
 										if (objectList.Count() > 6 || objectList.Count() <= 0) {
 											Snippets.Tools
 											.forceExit(string.Format("Attached door problems {0},{1},{2}", g.currentLevel, x, y), null);
@@ -373,8 +373,8 @@ namespace TordeNo
 				Sound.playSfx(sfxSnd, 1);
 			} else if (charDst < DISTANCIA_OPERTURA_NO_SOUND) {
 				int dstSonido = DISTANCIA_OPERTURA_NO_SOUND - DISTANCIA_OPERTURA;
-				float fPitch = ((float)(DISTANCIA_OPERTURA_NO_SOUND - charDst)) / dstSonido;
-				Sound.playSfx(sfxSnd, fPitch);
+				float volume = ((float)(DISTANCIA_OPERTURA_NO_SOUND - charDst)) / dstSonido;
+				Sound.playSfx(sfxSnd, volume);
 			}
 
 		}
