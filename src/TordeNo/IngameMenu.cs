@@ -56,9 +56,9 @@ namespace TordeNo {
 				g.backPressed = false;
 			}
 
-			String o;
-			if (MenuGenerator.RtUpdate(out o)) {
-				switch (o) {
+			String result;
+			if (MenuGenerator.RtUpdate(out result)) {
+				switch (result) {
 					case "back":
 						g.backPressed = true;
 						break;
@@ -130,7 +130,7 @@ namespace TordeNo {
 						// Any unmatched result is passed to the shop only while shop mode is on.
 						// Otherwise it is ignored.
 						if (g.shopMode) {
-							Shop.updateShopMenu(o);
+							Shop.updateShopMenu(result);
 						}
 						break;
 				}
@@ -204,7 +204,7 @@ namespace TordeNo {
 		}
 
 		static void renderAsyncMessage() {
-			int px = 110 + 7;
+			int y = 110 + 7;
 			int inc = 22;
 			int remainingHints = GTools.getRemainingHints();
 
@@ -219,40 +219,40 @@ namespace TordeNo {
 			if (messageType == MessageType.AskWatchSolution) {
 				g.raldarenFont.setScale(.5f);
 				g.raldarenFont.print(g.guiSpriteBatch, g.guiWidth / 2,
-					px += inc,
+					y += inc,
 					"Watching the solution",
 					Snippets.PrintFlags.Centered);
 				g.raldarenFont.print(g.guiSpriteBatch, g.guiWidth / 2,
-					px += inc,
+					y += inc,
 					"consumes a hint.",
 					Snippets.PrintFlags.Centered);
-				px += 30;
+				y += 30;
 
 				g.raldarenFont.print(g.guiSpriteBatch, g.guiWidth / 2,
-					px += inc,
+					y += inc,
 					String.Format("You currently have {0} hint{1}.",
 						remainingHints, sSuffix),
 					Snippets.PrintFlags.Centered);
-				px += 30;
+				y += 30;
 
 				g.raldarenFont.print(g.guiSpriteBatch, g.guiWidth / 2,
-					px += inc,
+					y += inc,
 					"Watch it?",
 					Snippets.PrintFlags.Centered);
 
-				px += 50;
+				y += 50;
 
-				SmallOptionsButton.drawButton("watchVideo", "YES", g.spriteBatch, g.guiWidth / 2 - 50, px);
-				SmallOptionsButton.drawButton("dismissMessage", "NO", g.spriteBatch, g.guiWidth / 2 + 50, px);
+				SmallOptionsButton.drawButton("watchVideo", "YES", g.spriteBatch, g.guiWidth / 2 - 50, y);
+				SmallOptionsButton.drawButton("dismissMessage", "NO", g.spriteBatch, g.guiWidth / 2 + 50, y);
 
-				px += 50;
+				y += 50;
 				g.raldarenFont.setScale(.4f, .4f);
 				g.raldarenFont.print(g.guiSpriteBatch, g.guiWidth / 2,
-					px += inc,
+					y += inc,
 					"(you'll be able to watch it",
 					Snippets.PrintFlags.Centered);
 				g.raldarenFont.print(g.guiSpriteBatch, g.guiWidth / 2,
-					px += inc,
+					y += inc,
 					"as many times as you want)",
 					Snippets.PrintFlags.Centered);
 
@@ -262,28 +262,28 @@ namespace TordeNo {
 			if (messageType == MessageType.AskPurchaseCredits) {
 				g.raldarenFont.setScale(.5f);
 				// This message starts lower, at 200, rather than at the shared 117 start.
-				px = 200;
+				y = 200;
 				g.raldarenFont.print(g.guiSpriteBatch, g.guiWidth / 2,
-					px += inc,
+					y += inc,
 					"You have no hints left.",
 					Snippets.PrintFlags.Centered);
 
-				px += 30;
+				y += 30;
 				g.raldarenFont.print(g.guiSpriteBatch, g.guiWidth / 2,
-					px += inc,
+					y += inc,
 					"Purchase hints?",
 					Snippets.PrintFlags.Centered);
 
-				px += 50;
-				SmallOptionsButton.drawButton("purchaseHints", "YES", g.spriteBatch, g.guiWidth / 2 - 50, px);
-				SmallOptionsButton.drawButton("dismissMessage", "NO", g.spriteBatch, g.guiWidth / 2 + 50, px);
+				y += 50;
+				SmallOptionsButton.drawButton("purchaseHints", "YES", g.spriteBatch, g.guiWidth / 2 - 50, y);
+				SmallOptionsButton.drawButton("dismissMessage", "NO", g.spriteBatch, g.guiWidth / 2 + 50, y);
 
 			}
 
 		}
 
 		static void drawEndLevelMenu() {
-			int xx = g.guiWidth / 4, top = 120, temp = 0, dy = 60;
+			int xx = g.guiWidth / 4, top = 120, row = 0, dy = 60;
 
 
 			if (g.gameOver) {
@@ -294,11 +294,11 @@ namespace TordeNo {
 			}
 
 			top = 150;
-			// temp++ after PLAY AGAIN and again on the next line leaves an empty row. TO MENU goes
+			// row++ after PLAY AGAIN and again on the next line leaves an empty row. TO MENU goes
 			// to row 2, at y = 150 + 2*60 = 270.
-			RaldarenButton1.drawButton("retry", "PLAY AGAIN", g.guiSpriteBatch, xx, top + temp++ * dy, null, 0, .55f);
-			temp++;
-			RaldarenButton1.drawButton("back", "TO MENU", g.guiSpriteBatch, xx, top + temp++ * dy, null, 0, .65f);
+			RaldarenButton1.drawButton("retry", "PLAY AGAIN", g.guiSpriteBatch, xx, top + row++ * dy, null, 0, .55f);
+			row++;
+			RaldarenButton1.drawButton("back", "TO MENU", g.guiSpriteBatch, xx, top + row++ * dy, null, 0, .65f);
 
 			int remainingHints = GTools.getRemainingHints();
 
@@ -312,17 +312,17 @@ namespace TordeNo {
 			}
 
 			top = 150;
-			temp = 1;
+			row = 1;
 			xx = 3 * g.guiWidth / 4;
 			if (!g.gameOver) {
 				// Sub-levels 0..7 make up a world. After sub-level 7, the next world is offered
 				// only below world 6.
 				if (g.currentSubLevel < 7) {
-					RaldarenButton1.drawButton("nextLevel", "NEXT LEVEL", g.guiSpriteBatch, xx, top + temp++ * dy, null, 0, .65f);
+					RaldarenButton1.drawButton("nextLevel", "NEXT LEVEL", g.guiSpriteBatch, xx, top + row++ * dy, null, 0, .65f);
 				}
 				else {
 					if (g.currentWorld < 6) {
-						RaldarenButton1.drawButton("nextWorld", "NEXT WORLD", g.guiSpriteBatch, xx, top + temp++ * dy, null, 0, .65f);
+						RaldarenButton1.drawButton("nextWorld", "NEXT WORLD", g.guiSpriteBatch, xx, top + row++ * dy, null, 0, .65f);
 					}
 				}
 			}
@@ -331,26 +331,26 @@ namespace TordeNo {
 		}
 
 		static void drawPauseModeMenu() {
-			int xx = g.guiWidth / 4, top = 100, temp = 0, dy = 80;
+			int xx = g.guiWidth / 4, top = 100, row = 0, dy = 80;
 			// The first row is centred so that it starts at 200 - 40 = 160. Rows fall at 160, 240
 			// and 320.
 			top = 200 - dy / 2;
-			RaldarenButton1.drawButton("continue", "CONTINUE", g.guiSpriteBatch, xx, top + temp++ * dy, null, 0, .65f);
-			RaldarenButton1.drawButton("retry", "RETRY", g.guiSpriteBatch, xx, top + temp++ * dy, null, 0, .65f);
-			RaldarenButton1.drawButton("toMainMenu", "MAIN MENU", g.guiSpriteBatch, xx, top + temp++ * dy, null, 0, .65f);
+			RaldarenButton1.drawButton("continue", "CONTINUE", g.guiSpriteBatch, xx, top + row++ * dy, null, 0, .65f);
+			RaldarenButton1.drawButton("retry", "RETRY", g.guiSpriteBatch, xx, top + row++ * dy, null, 0, .65f);
+			RaldarenButton1.drawButton("toMainMenu", "MAIN MENU", g.guiSpriteBatch, xx, top + row++ * dy, null, 0, .65f);
 
 			top = 200 - dy / 2;
-			temp = 0;
+			row = 0;
 
 			String s = "ACCELEROMETER";
 			if (g.cfg.controlMethod == ControlMethod.InScreenControls) s = "SCREEN PAD";
 			if (g.cfg.controlMethod == ControlMethod.Keyboard) s = "KEYBOARD";
 
-			RaldarenButton1.drawButton("control", s, g.guiSpriteBatch, 3 * xx, top + temp++ * dy, null, 0, .55f);
+			RaldarenButton1.drawButton("control", s, g.guiSpriteBatch, 3 * xx, top + row++ * dy, null, 0, .55f);
 			// Level 1 shows no zoom buttons.
 			if (g.currentLevel != 1) {
-				RaldarenButton1.drawButton("zoomIn", "ZOOM IN", g.guiSpriteBatch, 3 * xx, top + temp++ * dy, null, 0, .65f);
-				RaldarenButton1.drawButton("zoomOut", "ZOOM OUT", g.guiSpriteBatch, 3 * xx, top + temp++ * dy, null, 0, .65f);
+				RaldarenButton1.drawButton("zoomIn", "ZOOM IN", g.guiSpriteBatch, 3 * xx, top + row++ * dy, null, 0, .65f);
+				RaldarenButton1.drawButton("zoomOut", "ZOOM OUT", g.guiSpriteBatch, 3 * xx, top + row++ * dy, null, 0, .65f);
 			}
 
 			int remainingHints = GTools.getRemainingHints();
