@@ -71,8 +71,8 @@ namespace TordeNo
 			{
 				for (int x = bx; x < bx + BLOCK && x < layer.sizeX; x++)
 				{
-					TileData a = layer.data[x + y * layer.sizeX], o = builtData[x + y * layer.sizeX];
-					if (a.bmpID != o.bmpID || a.index != o.index)
+					TileData current = layer.data[x + y * layer.sizeX], built = builtData[x + y * layer.sizeX];
+					if (current.bmpID != built.bmpID || current.index != built.index)
 						return true;
 				}
 			}
