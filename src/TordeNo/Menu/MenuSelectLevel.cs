@@ -46,8 +46,8 @@ namespace TordeNo.Menu {
 
 		private Point getOptionPosition(int nOption) {
 			int spacing = 120;
-			int x = 3 * spacing + g.ui.worldButton.Width;
-			int xpos = (g.guiWidth - x) / 2 + (nOption % 4) * spacing + 32;
+			int gridWidth = 3 * spacing + g.ui.worldButton.Width;
+			int xpos = (g.guiWidth - gridWidth) / 2 + (nOption % 4) * spacing + 32;
 			int ypos = 200 + (nOption / 4) * 120;
 
 			return new Point(xpos, ypos);

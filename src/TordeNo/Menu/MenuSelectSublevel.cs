@@ -59,8 +59,8 @@ namespace TordeNo.Menu {
 
         private Point getOptionPosition(int nOption) {
             int spacing = 180;
-            int x = 3 * spacing + g.ui.levelButton.Width;
-            int xpos = (g.guiWidth - x) / 2 + (nOption % 4) * spacing;
+            int gridWidth = 3 * spacing + g.ui.levelButton.Width;
+            int xpos = (g.guiWidth - gridWidth) / 2 + (nOption % 4) * spacing;
             int ypos = 175 + (nOption / 4) * 140;
 
             return new Point(xpos, ypos);
