@@ -82,13 +82,13 @@ namespace android
 		public partial class String
 		{
 			
-			// aapt resource value: 0x7f080002
+			// aapt resource value: 0x7f040002
 			public const int app_name = 2130968578;
 			
-			// aapt resource value: 0x7f080001
+			// aapt resource value: 0x7f040001
 			public const int hello = 2130968577;
 			
-			// aapt resource value: 0x7f080000
+			// aapt resource value: 0x7f040000
 			public const int library_name = 2130968576;
 			
 			static String()
