@@ -261,12 +261,12 @@ namespace Snippets
 			index++;
 			if (str[index] == 'c')
 			{
-				var alpha = hexToInt(str[index + 1]) * 0x10 + hexToInt(str[index + 2]);
+				var red = hexToInt(str[index + 1]) * 0x10 + hexToInt(str[index + 2]);
 				var green = hexToInt(str[index + 3]) * 0x10 + hexToInt(str[index + 4]);
-				var bl = hexToInt(str[index + 5]) * 0x10 + hexToInt(str[index + 6]);
-				var red = hexToInt(str[index + 7]) * 0x10 + hexToInt(str[index + 8]);
+				var blue = hexToInt(str[index + 5]) * 0x10 + hexToInt(str[index + 6]);
+				var alpha = hexToInt(str[index + 7]) * 0x10 + hexToInt(str[index + 8]);
 
-				this.actualPrintColor = new Color(alpha, green, bl, red);
+				this.actualPrintColor = new Color(red, green, blue, alpha);
 			}
 		}
 
@@ -520,8 +520,7 @@ namespace Snippets
 
 		#region convenienceMethods
 		/// <summary>
-		/// Writes R, G, B, A in that order, while parseControlCode reads its four pairs as alpha,
-		/// green, blue, red.
+		/// Writes R, G, B, A in that order, the order in which parseControlCode reads them back.
 		/// </summary>
 		public static string changeColor(Color col)
 		{
