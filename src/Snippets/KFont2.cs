@@ -154,12 +154,12 @@ namespace Snippets
 			{
 				return;
 			}
-			var s1 = kml.getSubtree("charList");
-			if (s1 == null)
+			var charListTree = kml.getSubtree("charList");
+			if (charListTree == null)
 			{
 				return;
 			}
-			var finalList = s1.findAll("char");
+			var finalList = charListTree.findAll("char");
 			foreach (var elem in finalList)
 			{
 				var chdt = new CharacterInfo();
@@ -169,12 +169,12 @@ namespace Snippets
 
 				// A rect with fewer than four comma-separated parts would index past the split
 				// array.
-				var s2 = r.Split(new char[]{ ',' });
+				var rectParts = r.Split(new char[]{ ',' });
 				chdt.rect = new Rectangle();
-				chdt.rect.X = cpp.atoi(s2[0]);
-				chdt.rect.Y = cpp.atoi(s2[1]);
-				chdt.rect.Width = cpp.atoi(s2[2]);
-				chdt.rect.Height = cpp.atoi(s2[3]);
+				chdt.rect.X = cpp.atoi(rectParts[0]);
+				chdt.rect.Y = cpp.atoi(rectParts[1]);
+				chdt.rect.Width = cpp.atoi(rectParts[2]);
+				chdt.rect.Height = cpp.atoi(rectParts[3]);
 				theList.Add(chdt);
 			}
 			this.charList = theList.ToArray();
