@@ -78,7 +78,6 @@ namespace Snippets
 				bitmapRowHeight = this.fontTex.Height;
 			}
 			var searchingColor = fontColors[0];
-			var charCount = 0;
 			EstatCerca state;
 
 			for (int row = 0; row < fontTex.Height / bitmapRowHeight; row++)
@@ -136,7 +135,6 @@ namespace Snippets
 								theList.Add(newChar);
 							}
 							state = EstatCerca.BuscantInici;
-							charCount++;
 						}
 					}
 				}
