@@ -318,9 +318,9 @@ namespace Snippets
 		                         Texture2D dstTex, Color[] texturaOut,
 		                         int tileX, int tileY, bool isLightmap, int nBmp)
 		{
-			int remapX, remapY;
+			int dstX, srcY;
 			int i, j;
-			int actualPixelX;
+			int srcX;
 			Color c;
 			
 			TileBmpSubtileInfo tbsi = bmpList[nBmp].buscaBlocContinent(tileX * 8, tileY * 8);
@@ -353,24 +353,24 @@ namespace Snippets
 			{
 				for (i = 0; i < 10; i++)
 				{
-					actualPixelX = conversionTableX[i] + tileX * 8;
-					remapY = conversionTableY[j] + tileY * 8;
-					remapX = i + tileX * 10;
-					int y = j + tileY * 10;
+					srcX = conversionTableX[i] + tileX * 8;
+					srcY = conversionTableY[j] + tileY * 8;
+					dstX = i + tileX * 10;
+					int dstY = j + tileY * 10;
 					
-					if ((actualPixelX < 0) || (remapY < 0) || (actualPixelX >= srcTex.Width) || (remapY >= srcTex.Height))
+					if ((srcX < 0) || (srcY < 0) || (srcX >= srcTex.Width) || (srcY >= srcTex.Height))
 					{
 						c = Color.Magenta;
 					}
 					else
 					{
-						c = texturaIn[actualPixelX + remapY * srcTex.Width];
+						c = texturaIn[srcX + srcY * srcTex.Width];
 					}
 					if (isLightmap)
 					{
 						c = this.getLightmappedColor(c);
 					}
-					texturaOut[remapX + y * dstTex.Width] = c;
+					texturaOut[dstX + dstY * dstTex.Width] = c;
 				}
 			}
 		}
