@@ -103,15 +103,15 @@ namespace Snippets
 			string str = "";
 			KMLReaderStatus kmlStatus;
 			int i = 0;
-			int foo;
+			int bmpIdx;
 			int id = 0;
 			TileBmpSubtileInfo currentTbi = null;
 
 			subtiledatafile = cpp.removeExtension("Content/" + filename);
 			subtiledatafile += ".sii";
-			for (foo = 0; foo < bmpList.Count(); foo++)
+			for (bmpIdx = 0; bmpIdx < bmpList.Count(); bmpIdx++)
 			{
-				bmpList[foo].subtileList.Clear();
+				bmpList[bmpIdx].subtileList.Clear();
 			}
 			MemoryStream ms = FileIO.readContentFile(subtiledatafile);
 			
@@ -485,7 +485,7 @@ namespace Snippets
 			return gtl_workList;
 		}
 
-		private static int q(TileLayer layer1, TileLayer layer2)
+		private static int compareLayers(TileLayer layer1, TileLayer layer2)
 		{
 			if (layer2.zValue != layer1.zValue)
 				return layer2.zValue.CompareTo(layer1.zValue);
