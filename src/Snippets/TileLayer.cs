@@ -121,12 +121,10 @@ namespace Snippets
 			TileBmpInfo tbi = g.map.bmpList[td.bmpID];
 			int subTileX;
 			int subTileY;
-			uint ret;
 			// The low byte of index is the tile column in its bitmap, the high byte the row.
 			subTileX = td.index & 0xff;
 			subTileY = (td.index >> 8) & 0xff;
-			ret = tbi.getTileProperty(subTileX, subTileY, nBit, nBits);
-			return ret;
+			return tbi.getTileProperty(subTileX, subTileY, nBit, nBits);
 		}
 		
 		/// <summary>

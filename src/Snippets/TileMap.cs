@@ -213,19 +213,15 @@ namespace Snippets
 				}
 				else if (str == "speed")
 				{
-					string tmp;
 					string[] tokens;
-					tmp = kMLReader.readString();
-					tokens = tmp.Split();
+					tokens = kMLReader.readString().Split();
 					currentLayer.speedX = cpp.atoi(tokens[0]);
 					currentLayer.speedY = cpp.atoi(tokens[1]);
 				}
 				else if (str == "metrics")
 				{
-					string tmp;
 					string[] tokens;
-					tmp = kMLReader.readString();
-					tokens = tmp.Split();
+					tokens = kMLReader.readString().Split();
 					int[] vec = new int[4];
 					int c;
 					for (c = 0; c < 4; c++)
@@ -456,9 +452,7 @@ namespace Snippets
 				if (tl.speedY != 0x10000)
 					continue;
 				
-				bool ret;
-				ret = tl.checkSpace(x1, y1, x2, y2, oldX, oldY);
-				if (ret == false) //If there's a collision, return that
+				if (tl.checkSpace(x1, y1, x2, y2, oldX, oldY) == false) //If there's a collision, return that
 					return false;
 			}
 			return true;
@@ -474,9 +468,7 @@ namespace Snippets
 			gtl_workList.Clear();
 			for (int i = 0; i < layerList.Count(); i++)
 			{
-				List<TileListItem> tempList;
-				tempList = this.layerList[i].getTileList(x, y, w, h, i, includeVoidTiles);
-				foreach (TileListItem ti in tempList)
+				foreach (TileListItem ti in this.layerList[i].getTileList(x, y, w, h, i, includeVoidTiles))
 				{
 					gtl_workList.Add(ti);
 				}				
