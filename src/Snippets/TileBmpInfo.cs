@@ -72,9 +72,9 @@ namespace Snippets
 				return 0;
 
 			//a16fb (tiles a 8x8 - amplada 2048 = 0x100) 
-			int numberOfProperties;
-			numberOfProperties = originalWidth >> 3;
-			uint aux = tileProperties[x + y * numberOfProperties];
+			int tilesPerRow;
+			tilesPerRow = originalWidth >> 3;
+			uint aux = tileProperties[x + y * tilesPerRow];
 			uint mask;
 			// nBits=3, nbit=2 gives mask 7, returning bits 2..4 of the word.
 			mask = (uint) ((1 << nBits) - 1);
