@@ -50,9 +50,9 @@ namespace Snippets
 				tprFile.Read(buf, 0, 4);
 				// Bytes 01 02 03 04 give 0x04030201.
 				tileProperties[i] = buf[0];
-				tileProperties[i] += ((uint) buf[1] * 256u);
-				tileProperties[i] += ((uint) buf[2] * 256u * 256u);
-				tileProperties[i] += ((uint) buf[3] * 256u * 256u * 256u);
+				tileProperties[i] += (buf[1] * 256u);
+				tileProperties[i] += (buf[2] * 256u * 256u);
+				tileProperties[i] += (buf[3] * 256u * 256u * 256u);
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace Snippets
 			uint mask;
 			// nBits=3, nbit=2 gives mask 7, returning bits 2..4 of the word.
 			mask = (uint) ((1 << nBits) - 1);
-			return (uint) ((aux >> nbit) & mask);
+			return (aux >> nbit) & mask;
 		}
 	}
 }
