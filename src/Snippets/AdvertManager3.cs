@@ -98,13 +98,11 @@ namespace Snippets
                 KMLReaderStatus status = kml.readHeader(out header);
                 if (status != KMLReaderStatus.NEW_HEADER_READ)
                     break;
-                string headerName;
-                switch (headerName = header)
+                switch (header)
                 {
                     case "adOrder":
                         {
-                            string adOrderString = kml.readString();
-                            advertOrder = adOrderString.Split(',');
+                            advertOrder = kml.readString().Split(',');
                         }
                         break;
                     default:
@@ -229,8 +227,7 @@ namespace Snippets
                 }
                 // A false update result, including a thrown exception, means the provider has
                 // failed and the next one is tried.
-                bool tryNext = !updateCurrentManager();
-                if (tryNext)
+                if (!updateCurrentManager())
                 {
                     if (canChangeProvider)
                     {
