@@ -114,8 +114,8 @@ namespace Snippets
 									continue;
 								}
 								var anInt = cpp.atoi(array[i]);
-								// The ID 8 is always left out of the rotation order.
-								if (anInt != 8)
+								// This game's own ID is always left out of the rotation order.
+								if (anInt != TordeNo.g.gameID)
 								{
 									this.orderList.Add(anInt);
 								}
