@@ -439,10 +439,10 @@ namespace Snippets
 			{
 				var s = (i + first) % orderList.Count();
 				var idx = orderList[s];
-				var g = this.getBannerAdByID(idx);
-				if ((g != null) && (g.tex != null))
+				var ad = this.getBannerAdByID(idx);
+				if ((ad != null) && (ad.tex != null))
 				{
-					return g;
+					return ad;
 				}
 
 			}
