@@ -66,8 +66,7 @@ namespace Snippets
 							kml.skip();
 							var ela = new AdElement();
 
-							var b = ela.loadElement(kml, element);
-							if (!b)
+							if (!ela.loadElement(kml, element))
 							{
 								return false;
 							}
@@ -80,8 +79,7 @@ namespace Snippets
 							kml.skip();
 							var ela = new AdElement();
 
-							var b = ela.loadElement(kml, element);
-							if (!b)
+							if (!ela.loadElement(kml, element))
 							{
 								return false;
 							}
@@ -94,8 +92,7 @@ namespace Snippets
 							kml.skip();
 							var ela = new AdElement();
 
-							var b = ela.loadElement(kml, element);
-							if (!b)
+							if (!ela.loadElement(kml, element))
 							{
 								return false;
 							}
@@ -321,8 +318,7 @@ namespace Snippets
 					}
 				}
 
-				var bb = this.reloadOwnAdInformation(s);
-				if (!bb)
+				if (!this.reloadOwnAdInformation(s))
 				{
 					return false;
 				}
