@@ -179,13 +179,13 @@ namespace Snippets
 		{
 			get
 			{
-				var midx = this.mediaFile;
-				var idx = midx.LastIndexOf('/');
+				var fileName = this.mediaFile;
+				var idx = fileName.LastIndexOf('/');
 				if (idx != -1)
 				{
-					midx = midx.Substring(idx + 1);
+					fileName = fileName.Substring(idx + 1);
 				}
-				return String.Format("Content/builtInAds/{0}", midx);
+				return String.Format("Content/builtInAds/{0}", fileName);
 			}
 		}
 
@@ -357,16 +357,16 @@ namespace Snippets
 		bool loadMedia(AdElement element)
 		{
 
-			var midx = element.mediaFile;
-			var idx = midx.LastIndexOf('/');
+			var fileName = element.mediaFile;
+			var idx = fileName.LastIndexOf('/');
 			if (idx != -1)
 			{
-				midx = midx.Substring(idx + 1);
+				fileName = fileName.Substring(idx + 1);
 			}
-			var midx2 = String.Format("Content/builtInAds/{0}", midx);
+			var path = String.Format("Content/builtInAds/{0}", fileName);
 			try
 			{
-				var ms = FileIO.readContentFile(midx2);
+				var ms = FileIO.readContentFile(path);
 				if (ms != null)
 				{
 					element.tex = Texture2D.FromStream(TordeNo.g.GraphicsDevice, ms);
@@ -379,10 +379,10 @@ namespace Snippets
 
 			// The second try uses the bare file name in local storage, not the full mediaFile
 			// path.
-			midx2 = String.Format(midx);
+			path = String.Format(fileName);
 			try
 			{
-				var ms = FileIO.readLocalFile(midx2);
+				var ms = FileIO.readLocalFile(path);
 				if (ms == null)
 				{
 					return false;
@@ -398,18 +398,18 @@ namespace Snippets
 
 		bool downloadMedia(AdElement element)
 		{
-			string midx;
+			string urlOrPath;
 			// Values that begin with "http" are used as they are; any other value becomes a path
 			// under /ads/img/.
 			if (element.mediaFile.StartsWith("http"))
 			{
-				midx = element.mediaFile;
+				urlOrPath = element.mediaFile;
 			}
 			else
 			{
-				midx = String.Format("/ads/img/{0}", element.mediaFile);
+				urlOrPath = String.Format("/ads/img/{0}", element.mediaFile);
 			}
-			TordeNo.Networking.NetSend.downloadFile(midx);
+			TordeNo.Networking.NetSend.downloadFile(urlOrPath);
 
 			return true;
 		}
