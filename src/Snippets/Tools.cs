@@ -39,8 +39,7 @@ namespace Snippets
 		{
 			try
 			{
-				Texture2D rval = g.Content.Load<Texture2D>(fn);
-				return rval;
+				return g.Content.Load<Texture2D>(fn);
 			}
 			catch { } // IGNORE ERROR
             try
@@ -55,9 +54,7 @@ namespace Snippets
             }
 			try
 			{
-				Texture2D rval = new Texture2D(g.GraphicsDevice, 32, 32);
-
-				return rval;
+				return new Texture2D(g.GraphicsDevice, 32, 32);
 			}
 			catch // ERROR: fail to create dummy texture
 			{
@@ -74,8 +71,7 @@ namespace Snippets
 			}
 			catch
 			{
-				Texture2D dummy = new Texture2D(g.GraphicsDevice, 32, 32);
-				return dummy;
+				return new Texture2D(g.GraphicsDevice, 32, 32);
 			}
 		}
 
@@ -84,8 +80,7 @@ namespace Snippets
 			try
 			{
 				MemoryStream ms = FileIO.readContentFile (fn);
-				Texture2D rval = Texture2D.FromStream (g.GraphicsDevice, ms);
-				return rval;
+				return Texture2D.FromStream (g.GraphicsDevice, ms);
 			}
 			catch { } // IGNORE ERROR
 			try
@@ -98,9 +93,7 @@ namespace Snippets
             catch // ERROR: second chance failed
             {
                 NetSend.debugLog(-1, "Warning: Error loading texture " + fn, "DEBUG_LOG");
-                Texture2D dummy_tex = new Texture2D(g.GraphicsDevice, 32, 32);
-
-                return dummy_tex;
+                return new Texture2D(g.GraphicsDevice, 32, 32);
             }
         }
 
@@ -109,8 +102,7 @@ namespace Snippets
 		{
 			try
 			{
-				SoundEffect rval = g.Content.Load<SoundEffect>(fn);
-				return rval;
+				return g.Content.Load<SoundEffect>(fn);
 			}
 			catch { } // IGNORE ERROR
             try
@@ -130,8 +122,7 @@ namespace Snippets
 		{
 			try
 			{
-				Model rval = g.Content.Load<Model>(fn);
-				return rval;
+				return g.Content.Load<Model>(fn);
 			}
 			catch { } // IGNORE ERROR
             try
@@ -154,8 +145,7 @@ namespace Snippets
 			}
 			try
 			{
-				Song rval = g.Content.Load<Song>(fn);
-				return rval;
+				return g.Content.Load<Song>(fn);
 			}
 			catch (System.Exception e) 
 			{ 
