@@ -265,8 +265,7 @@ namespace Snippets
 			int sum = 0;
 			for (var i = 0; i < bytes.Length; i++) 
 			{
-				var curr = (int)bytes[i];
-				sum += curr << (i % 8);
+				sum += bytes[i] << (i % 8);
 
 			}
 			// Mask it to 24 bits
