@@ -185,7 +185,7 @@ namespace Snippets
 		/// Returns a shared list, which the next call clears. Only layers with speed 0x10000 (1.0
 		/// in 16.16) give tiles.
 		/// </summary>
-		public List<TileListItem> getTileList(int px, int py, int w, int h, int whoami, bool includeVoidTiles)
+		public List<TileListItem> getTileList(int px, int py, int w, int h, int layerIndex, bool includeVoidTiles)
 		{
 			gtl_workList.Clear();
 			if (speedX != 0x10000) //Only layers at normal speed are taken into account
@@ -216,7 +216,7 @@ namespace Snippets
 						continue; //Void tile
 
 					TileListItem ti = new TileListItem();
-					ti.nLayer = whoami;
+					ti.nLayer = layerIndex;
 					ti.posX = i;
 					ti.posY = j;			
 					
