@@ -470,8 +470,7 @@ namespace Snippets
 		{
 			while (true)
 			{
-				int currentLen = getTextWidth(text, PrintFlags.Scale, textScale);
-				if (currentLen <= width)
+				if (getTextWidth(text, PrintFlags.Scale, textScale) <= width)
 				{
 					return text.Length;
 				}
@@ -502,8 +501,7 @@ namespace Snippets
 				{
 					break;
 				}
-				var partialString = text.Substring(0, idx);
-				strList.Add(partialString);
+				strList.Add(text.Substring(0, idx));
 				if (idx == text.Length)
 				{
 					break;
