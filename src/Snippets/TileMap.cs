@@ -416,8 +416,7 @@ namespace Snippets
 						bmpList[i].originalWidth = ta.Width;
 						bmpList[i].originalHeight = ta.Height;
 						
-						string tileProps = cpp.removeExtension(bmpList[i].filename) + ".tpr";
-						bmpList[i].loadTileProperties(tileProps);
+						bmpList[i].loadTileProperties(cpp.removeExtension(bmpList[i].filename) + ".tpr");
 					}
 					catch (Microsoft.Xna.Framework.Content.ContentLoadException ex)
 					{
