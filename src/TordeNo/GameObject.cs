@@ -80,8 +80,7 @@ namespace TordeNo
         const int RAT_SPEED = 256;
         const int TRANSPORT_RAT_SPEED = 2048;
         /// <summary>
-        /// Caps checkRatsOut's spawn count as the literal 0x40 there; the constant itself is not
-        /// referenced.
+        /// Caps checkRatsOut's spawn count, whatever nLevelDucks says.
         /// </summary>
         const int MAX_RATS = 64;
 
@@ -1153,7 +1152,7 @@ namespace TordeNo
           if(nextRat <= g.ratsOut) return;
 
           // Hard stop at 64 creatures, whatever nLevelDucks says.
-          if(g.ratsOut >= 0x40) return;  // something has gone very very wrong, so put an imposible condition to halt the level
+          if(g.ratsOut >= MAX_RATS) return;  // something has gone very very wrong, so put an imposible condition to halt the level
 
           int i;
           i = g.currentHole;
@@ -1664,10 +1663,10 @@ namespace TordeNo
             List<TileListItem> tileList = new List<TileListItem>();
             switch (transportDir)
             {
-                case 0: y -= 8*256; break;
-                case 1: x += 8*256; dir = 1; break;
-                case 2: y += 8*256; break;
-                case 3: x -= 8*256; dir = -1; break;
+                case 0: y -= TRANSPORT_RAT_SPEED; break;
+                case 1: x += TRANSPORT_RAT_SPEED; dir = 1; break;
+                case 2: y += TRANSPORT_RAT_SPEED; break;
+                case 3: x -= TRANSPORT_RAT_SPEED; dir = -1; break;
             }
 
             tileObjectList = gt.getObjectListAt(x - width / 2, y - height, x + width / 2, y);
@@ -1842,11 +1841,11 @@ namespace TordeNo
                 int ok;
                 if (dir > 0)
                 { 
-                    ok = tryToMove(16 * 16, 0);
+                    ok = tryToMove(RAT_SPEED, 0);
                 }
                 else
                 {
-                    ok = tryToMove(-16 * 16, 0);
+                    ok = tryToMove(-RAT_SPEED, 0);
                 }
 
                 if(ok != 0)
@@ -1966,11 +1965,11 @@ namespace TordeNo
 
                     if (dir > 0)
                     {
-                        xx = (16 * 16);
+                        xx = RAT_SPEED;
                     }
                     else
                     {
-                        xx = (-16 * 16);
+                        xx = -RAT_SPEED;
                     }
 
                     result = tryToMove(xx, 0);
