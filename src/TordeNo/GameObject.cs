@@ -1279,7 +1279,7 @@ namespace TordeNo
                 pty = list[i].posY;
 
 
-                uint prop1 = layer.getTileProperty(ptx, pty, 8, 2); // tube property
+                uint prop1 = layer.getTileProperty(ptx, pty, (int)TileProp.HORIZONTAL_RAT_PASSAGE, 2); // tube property
                 if (prop1 != 0)
                 {
                     TileData td;
@@ -1708,12 +1708,12 @@ namespace TordeNo
             {
                 TileListItem tli = tileList[i2];
                 uint prop;
-                prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, 0, 1);
+                prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, (int)TileProp.SOLID, 1);
                 if (prop != 0)
                 {
-                    prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, 8, 1);
+                    prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, (int)TileProp.HORIZONTAL_RAT_PASSAGE, 1);
                     if(prop==0)
-                    prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, 9, 1);
+                    prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, (int)TileProp.VERTICAL_RAT_PASSAGE, 1);
                     if (prop==0)
                     {
                             transportDir = (transportDir + 2) & 3;
@@ -2195,10 +2195,10 @@ namespace TordeNo
             for (i = 0; i < list.Count(); i++)
             {
                 TileLayer tl = g.map.layerList[list[i].nLayer];
-                prop = (int)tl.getTileProperty(list[i].posX, list[i].posY, 0);
+                prop = (int)tl.getTileProperty(list[i].posX, list[i].posY, (int)TileProp.SOLID);
                 if (prop != 0)
                 {
-                    prop = (int) tl.getTileProperty(list[i].posX, list[i].posY, 15);
+                    prop = (int) tl.getTileProperty(list[i].posX, list[i].posY, (int)TileProp.DAMAGE_ON_WALK);
                     if (prop == 0)
                         break;
                     n = 1;
@@ -2929,14 +2929,14 @@ namespace TordeNo
                                     {
                                         if (objType == ObjectType.VERTICAL_TUBE || objType == ObjectType.HORIZONTAL_TUBE)
                                         {
-                                            prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, 8, 2);
+                                            prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, (int)TileProp.HORIZONTAL_RAT_PASSAGE, 2);
                                             if (prop == 0)
                                                 continue;
 
                                         }
                                         else
                                         {
-                                            prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, 10, 4);
+                                            prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, (int)TileProp.RAT_PASSAGE_UP_LEFT, 4);
                                             if (prop == 0)
                                                 continue;
                                         }
@@ -3016,7 +3016,7 @@ namespace TordeNo
                                     }
                                     else
                                     {
-                                        prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, 4 + (int)objType - (int)ObjectType.THROW_UP, 4);
+                                        prop = g.map.layerList[tli.nLayer].getTileProperty(tli.posX, tli.posY, (int)TileProp.LAUNCH_UP + (int)objType - (int)ObjectType.THROW_UP, 4);
                                         if (prop == 0) continue;
                                     }
 
