@@ -2347,7 +2347,7 @@ namespace TordeNo
 
                     if (go.objType == ObjectType.BOMB)
                     {
-                        if(go.nSeq==1 || go.nSeq==2)
+                        if(go.nSeq==(int)Anim.Walk || go.nSeq==(int)Anim.jump)
                         {
                             // bomba consumida
                             go.setSeq(Anim.Fall);
@@ -2960,7 +2960,7 @@ namespace TordeNo
                                         }
                                         else
                                         {
-                                            td.index += (ushort)(512 * ((int)objType - 5));
+                                            td.index += (ushort)(512 * ((int)objType - (int)ObjectType.UL_TUBE));
                                         }
 
                                     }
