@@ -1961,18 +1961,18 @@ namespace TordeNo
 
                 else
                 {
-                    int xx;
+                    int stepX;
 
                     if (dir > 0)
                     {
-                        xx = RAT_SPEED;
+                        stepX = RAT_SPEED;
                     }
                     else
                     {
-                        xx = -RAT_SPEED;
+                        stepX = -RAT_SPEED;
                     }
 
-                    result = tryToMove(xx, 0);
+                    result = tryToMove(stepX, 0);
                     if (result != 0)
                     {
                         // is moving :)
@@ -1981,9 +1981,9 @@ namespace TordeNo
 
                     if (result == 0) // can't   
                     {
-                        int xxx, yyy;
-                        xxx = x + xx;
-                        yyy = y - 16 * 256;
+                        int climbX, climbY;
+                        climbX = x + stepX;
+                        climbY = y - 16 * 256;
 
                         if (stuckInsideObject(true) == true)
                         {
@@ -2006,7 +2006,7 @@ namespace TordeNo
                                 }
                                 else
                                 {
-                                    x += xx;
+                                    x += stepX;
                                 }
                                 
                             }
@@ -2015,7 +2015,7 @@ namespace TordeNo
                         }
                         else
                         {
-                            if (checkSpace(xxx, yyy, width, height, 0, 0)) 
+                            if (checkSpace(climbX, climbY, width, height, 0, 0)) 
                             {
                                 goingUp = true;
                                 goingUpIndex = 0;
@@ -2060,16 +2060,16 @@ namespace TordeNo
 
         void checkEggCapture()
         {
-            int xx;
+            int i;
             
             if (nSeq != (int)Anim.Walk) return;
 
             List<GameObject> list = gt.getObjectListAt(x - width / 2, y - height, x + width / 2, y);
-            for (xx = 0; xx < list.Count(); xx++)
+            for (i = 0; i < list.Count(); i++)
             {
-                if(list[xx].objType == ObjectType.EGG)
+                if(list[i].objType == ObjectType.EGG)
                 {
-                    capturedByObject = list[xx];
+                    capturedByObject = list[i];
 
                 }
             }
