@@ -2532,22 +2532,22 @@ namespace TordeNo
                 return;
             }
 
-            List<GameObject> checkEnemies = gt.getObjectListAt(x - width / 2, y - height, x + width / 2, y);
-            if (checkEnemies.Count() == 0)
+            List<GameObject> touching = gt.getObjectListAt(x - width / 2, y - height, x + width / 2, y);
+            if (touching.Count() == 0)
                 return;
 
-            for (int i = 0; i < checkEnemies.Count(); i++)
+            for (int i = 0; i < touching.Count(); i++)
             {
-                if(checkEnemies[i].deadly==true)
+                if(touching[i].deadly==true)
                 {
-                    GameObject deadObject = checkEnemies[i];
+                    GameObject deadlyObject = touching[i];
                     getSprite();
-                    deadObject.getSprite();
+                    deadlyObject.getSprite();
                     if (loseLife() == true)
                     {
-                        if (deadObject.objType == ObjectType.ENEMY2)
+                        if (deadlyObject.objType == ObjectType.ENEMY2)
                         {
-                            Explosion.addTileFromBombExplosion(deadObject.x / 256 / 8, deadObject.y / 256 / 8);
+                            Explosion.addTileFromBombExplosion(deadlyObject.x / 256 / 8, deadlyObject.y / 256 / 8);
                             Sound.playSfx(g.sfx.soundExplosion1, 1f);
 
                         }
