@@ -653,7 +653,7 @@ namespace TordeNo
         // check surrounding space at x,y;
       bool checkSpace(int x, int y, int w, int h, int dx=0, int dy=0)
       {
-         bool goingOut;
+         bool tilesFree;
          int x1, x2, y1, y2;
 
         x1 = x - (w >> 1);
@@ -662,8 +662,8 @@ namespace TordeNo
         y2 = y - 1;
 
 
-            goingOut = g.map.checkSpace(x, y, width, height, oldX, oldY);
-            if (!goingOut) return false;
+            tilesFree = g.map.checkSpace(x, y, width, height, oldX, oldY);
+            if (!tilesFree) return false;
 
          // next we need to check collision width other objects
             for(int j = 0; j < g.gameObjectList.Count(); j++)
@@ -1531,17 +1531,17 @@ namespace TordeNo
             return false;
         }
         /// <summary>
-        /// Counts tiles whose property bits at launcherType, nBits wide, are all set; the callers
+        /// Counts tiles whose property bits at tileProp, nBits wide, are all set; the callers
         /// treat 2 as a complete two-tile piece.
         /// </summary>
-        int comptaDisparadors(List<TileListItem> list, TileProp launcherType, int nBits = 1)
+        int comptaDisparadors(List<TileListItem> list, TileProp tileProp, int nBits = 1)
         {
             int n = 0;
             for (int i = 0; i < list.Count(); i++)
             {
                 uint prop;
                 int mask=(1<<nBits)-1;
-                prop = g.map.layerList[list[i].nLayer].getTileProperty(list[i].posX, list[i].posY, (int)launcherType, nBits);
+                prop = g.map.layerList[list[i].nLayer].getTileProperty(list[i].posX, list[i].posY, (int)tileProp, nBits);
                 if (prop == mask )
                 {
                     n++;
