@@ -921,7 +921,6 @@ namespace TordeNo
             {
                 // first we have to detect if there is something in the top of us
                 //   if there is softly move it
-                List<GameObject> onPlatformList = liveObject__onPlatformList;
                 onPlatformList.Clear();
                 oldx=x; oldy=y;
 
@@ -1136,20 +1135,18 @@ namespace TordeNo
           if (g.ratHole.Count() == 0)
               return;
 
-          int nextRat;
-          int period;
-          period = g.currentLevelMilis;
+          int ratsDue;
+          ratsDue = g.currentLevelMilis;
           if( g.nLevelDucks > 25)
           {
-              period /= 500;
+              ratsDue /= 500;
           }
           else
           {
-              period /= 1000;
+              ratsDue /= 1000;
           }
 
-          nextRat = period;
-          if(nextRat <= g.ratsOut) return;
+          if(ratsDue <= g.ratsOut) return;
 
           // Hard stop at 64 creatures, whatever nLevelDucks says.
           if(g.ratsOut >= MAX_RATS) return;  // something has gone very very wrong, so put an imposible condition to halt the level
@@ -2568,7 +2565,6 @@ namespace TordeNo
             bool isSpace;
             bool bestMovement = false;
             
-            int xx;
 
 
             saveOldPosition();
@@ -2585,7 +2581,7 @@ namespace TordeNo
 
             // Each frame starts from the current position; resting and walking refresh
             // lastStableY, and a rising player moves it up to the peak.
-            xx = tryToMove(0, 0, true);
+            tryToMove(0, 0, true);
             if (getSeq() == Anim.Stay || getSeq() == Anim.Walk || getSeq() == Anim.borde)
             {
                 lastStableY = y;
@@ -3115,7 +3111,7 @@ namespace TordeNo
         /// <summary>
         /// Reused by liveObject each frame to avoid allocating a list.
         /// </summary>
-        List<GameObject> liveObject__onPlatformList = new List<GameObject>();
+        List<GameObject> onPlatformList = new List<GameObject>();
     }
 
 }
