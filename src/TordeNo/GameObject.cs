@@ -2946,7 +2946,7 @@ namespace TordeNo
                                         td.flags = 0;
 
 
-                                        if ((int)objType >= (int)ObjectType.VERTICAL_TUBE)
+                                        if (objType >= ObjectType.VERTICAL_TUBE)
                                         {
                                             // Tube pieces are 512 indices (two sheet rows) apart;
                                             // the straight ones follow the four elbows, hence the
