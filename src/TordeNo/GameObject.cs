@@ -1276,8 +1276,8 @@ namespace TordeNo
                 pty = list[i].posY;
 
 
-                uint prop1 = layer.getTileProperty(ptx, pty, (int)TileProp.HORIZONTAL_RAT_PASSAGE, 2); // tube property
-                if (prop1 != 0)
+                uint tubeKind = layer.getTileProperty(ptx, pty, (int)TileProp.HORIZONTAL_RAT_PASSAGE, 2); // tube property
+                if (tubeKind != 0)
                 {
                     TileData td;
                     // get the tile. take care, maybe there is not tile
@@ -1291,7 +1291,7 @@ namespace TordeNo
                         x1 = ((td.index & 0xFF) << 3);
                         y1 = ((td.index >> 8) << 3);
 
-                        if (prop1 == 1)
+                        if (tubeKind == 1)
                         {
                             int x2 = x >> 11;
                             if (ptx != x2)
@@ -1304,7 +1304,7 @@ namespace TordeNo
                             }
 
                         }
-                        else if(prop1==2)
+                        else if(tubeKind==2)
                         {
                             x1 += 16;
                             int y2 = y >> 11;
@@ -1735,39 +1735,39 @@ namespace TordeNo
 
             int n1;
             int n2;
-            int prop0;
+            int elbow;
             n1 = comptaDisparadors(tileList, TileProp.HORIZONTAL_RAT_PASSAGE);
             n2 = comptaDisparadors(tileList, TileProp.VERTICAL_RAT_PASSAGE);
             // Elbows are only evaluated when the creature is aligned on a tube cell centre (odd x
             // tile, even y tile) inside a full crossing.
             if ((x >> 11) % 2 != 0 && (y >> 11) % 2 == 0 && n1 == 4 && n2 == 4)
             {
-                prop0 = -1;
+                elbow = -1;
                 for (i2 = 0; i2 < tileList.Count(); i2++)
                 {
                     if (comptaDisparadors(tileList, TileProp.RAT_PASSAGE_UP_LEFT) > 0)
                     {
-                        prop0 = 0;
+                        elbow = 0;
                     }
                     else if (comptaDisparadors(tileList, TileProp.RAT_PASSAGE_UP_RIGHT) > 0)
                     {
-                        prop0 = 1;
+                        elbow = 1;
                     }
                     else if (comptaDisparadors(tileList, TileProp.RAT_PASSAGE_DOWN_LEFT) > 0)
                     {
-                        prop0 = 2;
+                        elbow = 2;
                     }
                     else if (comptaDisparadors(tileList, TileProp.RAT_PASSAGE_DOWN_RIGHT) > 0)
                     {
-                        prop0 = 3;
+                        elbow = 3;
                     }
                 }
 
 
 
-                if (prop0!=-1)
+                if (elbow!=-1)
                 {
-                    switch (prop0)
+                    switch (elbow)
                     {
                         case 0:
                             transportDir = (transportDir == 2) ? 3 : 0;
