@@ -8,10 +8,7 @@ namespace Snippets
     {
         None = 0,
         Centered = 1,
-        Center = Centered,
-        HCenter = Centered,
         Middle = 16,
-        VCenter = Middle,
         LetterSpacing = 128,
         Colorize = 2,
         Alpha = 4,

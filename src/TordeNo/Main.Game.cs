@@ -379,7 +379,7 @@ using Android.Content;
             if (g.currentLevelMilis < 1000 && !ReplayHelper.isReplayModeActive() && g.currentLevel != 1 && g.currentLevel != 6)
             {
                 g.defaultFont.setScale(2f, 2f);
-                g.defaultFont.print(g.guiSpriteBatch, g.guiWidth >> 1, g.guiHeight / 2 - 110, string.Format("LEVEL {0}-{1}",g.currentWorld+1, g.currentSubLevel+1), PrintFlags.Center | PrintFlags.Middle);
+                g.defaultFont.print(g.guiSpriteBatch, g.guiWidth >> 1, g.guiHeight / 2 - 110, string.Format("LEVEL {0}-{1}",g.currentWorld+1, g.currentSubLevel+1), PrintFlags.Centered | PrintFlags.Middle);
             }
 
             ReplayHelper.isReplayModeActive();

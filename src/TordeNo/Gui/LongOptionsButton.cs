@@ -42,7 +42,7 @@ namespace TordeNo.Gui
 			holderCenterVOffset += 6;
 			fnt.setScale(txtScale, 0.4f);
 
-            var flags = Snippets.PrintFlags.HCenter | Snippets.PrintFlags.VCenter;
+            var flags = Snippets.PrintFlags.Centered | Snippets.PrintFlags.Middle;
             if (textColor != null)
                 flags = flags | Snippets.PrintFlags.Colorize;
 

@@ -33,7 +33,7 @@ namespace TordeNo.Gui
 				RectangleDrawer.draw(spr, r, new Color(0, 0, 0, 192));
 			MenuGenerator.addRectangle(r, menuID);
 
-			PrintFlags flags = PrintFlags.HCenter | PrintFlags.VCenter;
+			PrintFlags flags = PrintFlags.Centered | PrintFlags.Middle;
 			if (textColor != null)
 			{
 				fnt.setDefaultColor(textColor.Value);
