@@ -96,7 +96,7 @@ namespace Snippets
             while (true)
             {
                 KMLReaderStatus status = kml.readHeader(out header);
-                if (status != KMLReaderStatus.NEW_HEADER_READ)
+                if (status != KMLReaderStatus.Ok)
                     break;
                 switch (header)
                 {

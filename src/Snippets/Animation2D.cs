@@ -45,9 +45,9 @@ namespace Snippets
 			for (;;)
 			{
 				ks = kmlr.readHeader(out tag, out extraints);
-				if (ks == KMLReaderStatus.EndOfFile)
+				if (ks == KMLReaderStatus.Eof)
 					return false;
-				if (ks != KMLReaderStatus.OK)
+				if (ks != KMLReaderStatus.Ok)
 					return false;
 
 				// Unreachable, since any non-OK status already returned above.
@@ -125,11 +125,11 @@ namespace Snippets
 			for (;;)
 			{
 				ks = kmlr.readHeader(out tag, out extraints);
-				if (ks == KMLReaderStatus.EndOfFile)
+				if (ks == KMLReaderStatus.Eof)
 					return false;
 				if (ks == KMLReaderStatus.Error)
 					break;
-				if (ks != KMLReaderStatus.OK)
+				if (ks != KMLReaderStatus.Ok)
 					break;
 				
 				if (tag == "seq")

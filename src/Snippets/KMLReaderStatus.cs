@@ -16,12 +16,6 @@ namespace Snippets
         KMLR_KEY_TOO_BIG,
         KeyTooBig = KMLR_KEY_TOO_BIG,
         KMLR_LENGTH_TOO_BIG,
-        LengthTooBig = KMLR_LENGTH_TOO_BIG,
-        OK = KMLR_OK,
-        NONE = KMLR_OK,
-        NEW_HEADER_READ = KMLR_OK,
-        EndOfFile = KMLR_EOF,
-        FileEnd = KMLR_EOF,
-        BAD_XML = KMLR_ERROR
+        LengthTooBig = KMLR_LENGTH_TOO_BIG
     }
 }

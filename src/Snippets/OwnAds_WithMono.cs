@@ -51,7 +51,7 @@ namespace Snippets
 			while (true)
 			{
 				var status = kml.readHeader(out element);
-				if (status == KMLReaderStatus.FileEnd)
+				if (status == KMLReaderStatus.Eof)
 					break;
 				if (status != KMLReaderStatus.Ok)
 				{
@@ -199,7 +199,7 @@ namespace Snippets
 			while (true)
 			{
 				var kmlstat = kml.readHeader(out line);
-				if (kmlstat == KMLReaderStatus.FileEnd)
+				if (kmlstat == KMLReaderStatus.Eof)
 				{
 					return false;
 				}

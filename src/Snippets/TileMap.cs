@@ -58,11 +58,11 @@ namespace Snippets
 			for (;;)
 			{
 				kmlStatus = kMLReader.readHeader(out str, out i);
-				if (kmlStatus == KMLReaderStatus.EndOfFile)
+				if (kmlStatus == KMLReaderStatus.Eof)
 				{
 					return false;
 				}
-				if (kmlStatus != KMLReaderStatus.OK)
+				if (kmlStatus != KMLReaderStatus.Ok)
 					break;
 
 				if (str == "baseDir")
@@ -123,11 +123,11 @@ namespace Snippets
 			for (;;)
 			{
 				kmlStatus = kMLReader.readHeader(out str, out i);
-				if (kmlStatus == KMLReaderStatus.EndOfFile)
+				if (kmlStatus == KMLReaderStatus.Eof)
 				{
 					return false;
 				}
-				if (kmlStatus != KMLReaderStatus.OK)
+				if (kmlStatus != KMLReaderStatus.Ok)
 					break;
 				
 				if (str == "subImageID")
@@ -186,7 +186,7 @@ namespace Snippets
 			for (;;)
 			{
 				kmlStatus = kMLReader.readHeader(out str, out i);
-				if (kmlStatus != KMLReaderStatus.OK)
+				if (kmlStatus != KMLReaderStatus.Ok)
 					break;
 
 				if (str == "tsd")

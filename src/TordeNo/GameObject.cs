@@ -312,7 +312,7 @@ namespace TordeNo
             while (go)
             {
                 err = kml.readHeader(out tokenStr, out tokenSize);
-                if (err != KMLReaderStatus.NONE) break; // it may happend because we have reach EOF
+                if (err != KMLReaderStatus.Ok) break; // it may happend because we have reach EOF
                 switch (tokenStr)
                 {
                     case "EOO": go = false; break;

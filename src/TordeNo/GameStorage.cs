@@ -45,9 +45,9 @@ namespace TordeNo
 			{
 				KMLReaderStatus status = kmlReader.readHeader( 
 				    out category, out nIncludes );
-				if ( status == KMLReaderStatus.BAD_XML )
+				if ( status == KMLReaderStatus.Error )
 					break;
-				else if ( status != KMLReaderStatus.OK )
+				else if ( status != KMLReaderStatus.Ok )
 					break;
 								
 				switch ( category )

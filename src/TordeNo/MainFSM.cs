@@ -436,7 +436,7 @@ namespace TordeNo
 				// A header is read ahead so the end of the file is not taken for an object.
 				long position = ms.Position;
 				string key;
-				if (kml.readHeader(out key) != KMLReaderStatus.OK)
+				if (kml.readHeader(out key) != KMLReaderStatus.Ok)
 					break;
 				ms.Position = position;
 

@@ -98,7 +98,7 @@ namespace TordeNo
 			replay = new List<Frame>();
 			KMLReader kml = new KMLReader(ms);
 			string key;
-			while (kml.readHeader(out key) == KMLReaderStatus.OK)
+			while (kml.readHeader(out key) == KMLReaderStatus.Ok)
 			{
 				string[] v = kml.readString().Split(' ');
 				if (key != "frame")
