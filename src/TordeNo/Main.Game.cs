@@ -154,7 +154,7 @@ using Android.Content;
             screenPos /= g.zoom;
             float x = screenPos.X + g.cameraPos.X;
             float y = screenPos.Y + g.cameraPos.Y;
-            return new Vector2(x, y); ;
+            return new Vector2(x, y);
         }
         public static Vector2 gameToScreenForLayer(Vector2 gamePos, int nLayer)
         {
@@ -381,8 +381,6 @@ using Android.Content;
                 g.defaultFont.setScale(2f, 2f);
                 g.defaultFont.print(g.guiSpriteBatch, g.guiWidth >> 1, g.guiHeight / 2 - 110, string.Format("LEVEL {0}-{1}",g.currentWorld+1, g.currentSubLevel+1), PrintFlags.Centered | PrintFlags.Middle);
             }
-
-            ReplayHelper.isReplayModeActive();
 
             // The counter grows every drawn frame; the money stays visible while it is below 120.
             g.showMoneyTimeRemaining++;
